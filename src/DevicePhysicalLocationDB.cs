@@ -1,0 +1,55 @@
+using System;
+using dorreVex.BO;
+using System.Data.SqlClient;
+using System.Data;
+using System.Configuration;
+
+namespace dorreVex.DB
+{
+    /// <summary>
+    /// Writes device coordinates through spInsertDevicePhysicalLocation.
+    /// </summary>
+    public class DevicePhysicalLocationDB
+    {
+        /// <summary>
+        /// Returns false on any exception, and that exception is lost. Success means only that
+        /// ExecuteNonQuery did not throw, whatever row count it returned.
+        /// </summary>
+        public static bool InsertDevicePhysicalLocation(DevicePhysicalLocation _Device)
+        {
+            bool _isSuccess = false;
+            try
+            {
+                // The connection is created inline and is not in its own using block. Disposing
+                // the command does not dispose the connection, so it is released only by the
+                // explicit Close on the success path.
+                using (SqlCommand command = new SqlCommand(
+                    "spInsertDevicePhysicalLocation"
+                     , new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ToString())))
+                {
+                    command.CommandType = CommandType.StoredProcedure;
+                    // new SqlParameter(name, value) with a value of 0 would select the (name,
+                    // SqlDbType) overload, but these are property values and not the literal 0, so
+                    // the object overload applies.
+                    command.Parameters.Add(new SqlParameter("@DeviceID", _Device.DeviceID));
+                    command.Parameters.Add(new SqlParameter("@Longitude", _Device.Longitude));
+                    command.Parameters.Add(new SqlParameter("@Latitude", _Device.Latitude));
+                    command.Parameters.Add(new SqlParameter("@CreatedOn", _Device.CreatedOn));
+
+                    command.Connection.Open();
+                    command.ExecuteNonQuery();
+
+                    command.Connection.Close();
+                    command.Dispose();
+                    _isSuccess = true;
+                }
+
+            }
+            catch (Exception)
+            {
+            }
+            return _isSuccess;
+
+        }
+    }
+}

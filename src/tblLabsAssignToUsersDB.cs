@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using dorreVex.BO;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace dorreVex.DB
+{
+    /// <summary>
+    /// Manages the set of labs assigned to one user.
+    /// </summary>
+    public class tblLabsAssignToUsersDB
+    {
+        /// <summary>
+        /// Replaces all of a user's lab assignments. The old ones are deleted first on a separate
+        /// connection, then each lab is inserted through CreateAssignLab. There is no transaction
+        /// spanning both steps, so if an insert fails after the delete, the user is left with only
+        /// the labs inserted so far. An empty or all-blank list removes every lab and returns
+        /// false.
+        /// </summary>
+        public static bool AssignLabsToUser(List<string> LabIDs, string UserIdPkey)
+        {
+            // The delete must run before the inserts, or the old assignments would remain
+            // alongside the new ones. Its result is ignored. A failure here throws before any
+            // insert runs.
+            DeleteLabsByUser(UserIdPkey);
+            bool IsAssigned = false;
+            using (SqlConnection Con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
+            {
+                try
+                {
+                    Con.Open();
+                    foreach (string CreatLabId in LabIDs)
+                    {
+                        // Blank or whitespace-only IDs are skipped. A null entry throws a
+                        // NullReferenceException at Trim.
+                        if (CreatLabId.Trim().Length > 0)
+                        {
+                            using (SqlCommand com = new SqlCommand("CreateAssignLab", Con))
+                            {
+                                try
+                                {
+                                    com.CommandType = CommandType.StoredProcedure;
+                                    com.Parameters.AddWithValue("@LabIDPKey", CreatLabId);
+                                    com.Parameters.AddWithValue("@UserIDPkey", UserIdPkey);
+                                    int ret = com.ExecuteNonQuery();
+                                    if (ret >= 0)
+                                    {
+                                        IsAssigned = true;
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    Con.Close();
+                                    throw ex;
+                                }
+                                // Redundant with the enclosing using block. Disposing twice has no
+                                // effect.
+                                com.Dispose();
+                            }
+                        }
+                    }
+                    Con.Close();
+                }
+                catch (Exception ex)
+                {
+                    Con.Close();
+                    throw ex;
+                }
+            }
+            return IsAssigned;
+        }
+
+        /// <summary>
+        /// Removes every lab assignment for the user through DeleteLabsByUser. Returns true when
+        /// the procedure reports zero or more rows, which includes a user who had no labs.
+        /// </summary>
+        public static bool DeleteLabsByUser(string UserIDPkey)
+        {
+           
+            bool IsDeteted = false;
+            using (SqlConnection Con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
+            {
+                try
+                {
+                    using (SqlCommand com = new SqlCommand("DeleteLabsByUser", Con))
+                    {
+                        com.CommandType = CommandType.StoredProcedure;
+                        com.Parameters.AddWithValue("@UserIDPkey", UserIDPkey);
+                        Con.Open();
+                        try
+                        {
+                            int ret = com.ExecuteNonQuery();
+                            if (ret >= 0)
+                            {
+                                IsDeteted = true;
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Con.Close();
+                            throw ex;
+                        }
+                    }
+                    Con.Close();
+                }
+                catch (Exception ex)
+                {
+                    Con.Close();
+                    throw ex;
+                }
+            }
+            return IsDeteted;
+
+        }
+
+    }
+}

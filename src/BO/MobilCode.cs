@@ -1,0 +1,8 @@
+namespace dorreVex.BO
+{
+    public class MobilCode
+    {
+        public string Code { get; set; }
+        public string mobileno { get; set; }
+    }
+}

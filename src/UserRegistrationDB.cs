@@ -294,15 +294,15 @@ namespace dorreVex.DB
             return code;
         }
         /// <summary>
-        /// Unlike FillVerifyCodeDataRecord, this reads "Mobileno" into Code and "VerificationCode"
-        /// into mobileno. Callers of GetAllMobileCode and GetAllMobileCodeByMobileNo receive the
-        /// fields in that arrangement.
+        /// Like FillVerifyCodeDataRecord, this reads the code into Code and the number into
+        /// mobileno, here from the "VerificationCode" and "Mobileno" columns that GetAllMobileCode
+        /// and GetAllMobileCodeByMobileNo receive.
         /// </summary>
         private static MobilCode FillVerifyCodeDataDSRecord(IDataRecord dbRecord)
         {
             MobilCode code = new MobilCode();
-            code.Code = dbRecord.GetString(dbRecord.GetOrdinal("Mobileno"));
-            try { code.mobileno = dbRecord.GetString(dbRecord.GetOrdinal("VerificationCode")); } catch (Exception) { }
+            code.Code = dbRecord.GetString(dbRecord.GetOrdinal("VerificationCode"));
+            try { code.mobileno = dbRecord.GetString(dbRecord.GetOrdinal("Mobileno")); } catch (Exception) { }
 
             return code;
         }
@@ -436,7 +436,7 @@ namespace dorreVex.DB
         }
 
         /// <summary>
-        /// Calls spGetALlGCode with no parameters and maps rows through the swapped-column mapper
+        /// Calls spGetALlGCode with no parameters and maps rows through the mapper
         /// FillVerifyCodeDataDSRecord.
         /// </summary>
         public static MobileCodeCollection GetAllMobileCode()

@@ -357,3 +357,475 @@ BEGIN
     FROM PathologistSignature s LEFT JOIN UserProfile p ON p.Pkey = s.fkPathologist
     WHERE s.fkUserId = UserId ORDER BY s.OnDate;
 END//
+
+-- Devices: details and status, test results, QC data, location, emailed samples, payments, rates
+
+CREATE TABLE Device (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    Description VARCHAR(500),
+    DeviceID VARCHAR(50) NOT NULL UNIQUE,
+    date DATETIME,
+    mobileno VARCHAR(30),
+    Email VARCHAR(200),
+    Address VARCHAR(500),
+    Organization VARCHAR(200),
+    mobileLab VARCHAR(50),
+    isRunning INT NOT NULL DEFAULT 0
+)//
+-- One test result as a device reports it (written by the device side, read here).
+CREATE TABLE DeviceTestResult (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    DeviceID VARCHAR(50) NOT NULL,
+    sample VARCHAR(50) NOT NULL,
+    label VARCHAR(100) NOT NULL,
+    value VARCHAR(50),
+    testdate DATETIME NOT NULL
+)//
+-- Quality-control readings; a calibration of a device is one of its QC readings.
+CREATE TABLE DeviceQcData (
+    DeviceID VARCHAR(50) NOT NULL,
+    L1 DOUBLE, L2 DOUBLE, C1 DOUBLE, C2 DOUBLE, C3 DOUBLE,
+    EmailDate DATETIME NOT NULL,
+    QcType VARCHAR(50) NOT NULL,
+    PRIMARY KEY (DeviceID, EmailDate, QcType)
+)//
+CREATE TABLE DevicePhysicalLocation (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    DeviceID VARCHAR(50) NOT NULL,
+    Longitude DOUBLE,
+    Latitude DOUBLE,
+    CreatedOn DATETIME
+)//
+-- Tests counted per sample from a device's e-mails.
+CREATE TABLE EmailSample (
+    sample VARCHAR(50) NOT NULL,
+    DeviceID VARCHAR(50) NOT NULL,
+    date DATETIME NOT NULL,
+    testCount INT NOT NULL DEFAULT 0,
+    IsCalculated TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (sample, DeviceID, date)
+)//
+-- The mail account the samples are read from.
+CREATE TABLE EmailAccount (
+    email VARCHAR(200) NOT NULL,
+    password VARCHAR(200)
+)//
+CREATE TABLE OperatorPayment (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    DeviceID VARCHAR(50) NOT NULL,
+    PaidAmt DECIMAL(18,2),
+    PayDate DATETIME,
+    PaymentMode VARCHAR(50),
+    BalAmt DECIMAL(18,2),
+    TotalCredit DECIMAL(18,2),
+    UsedCredit DECIMAL(18,2)
+)//
+CREATE TABLE TestRate (
+    DeviceID VARCHAR(50) NOT NULL,
+    sampleId VARCHAR(50) NOT NULL,
+    rate DECIMAL(18,2) NOT NULL,
+    PRIMARY KEY (DeviceID, sampleId)
+)//
+
+-- IsNew = 1 registers a device; any other value updates the device with that Pkey.
+CREATE PROCEDURE spInsertOrUpdateDeviceDetails(IN Pkey INT, IN Description VARCHAR(500), IN deviceID VARCHAR(50),
+    IN date DATETIME, IN mobile VARCHAR(30), IN email VARCHAR(200), IN address VARCHAR(500),
+    IN organization VARCHAR(200), IN mobilelab VARCHAR(50), IN IsNew INT)
+BEGIN
+    IF IsNew = 1 THEN
+        INSERT INTO Device (Description, DeviceID, date, mobileno, Email, Address, Organization, mobileLab)
+        VALUES (Description, deviceID, date, mobile, email, address, organization, mobilelab);
+    ELSE
+        UPDATE Device d SET d.Description = Description, d.DeviceID = deviceID, d.date = date,
+            d.mobileno = mobile, d.Email = email, d.Address = address, d.Organization = organization,
+            d.mobileLab = mobilelab
+        WHERE d.pkey = Pkey;
+    END IF;
+END//
+
+-- The columns DeviceDB's mapper reads, for the devices whose DeviceID is given, or all (NULL).
+CREATE PROCEDURE spDeviceDetails(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT CAST(d.pkey AS CHAR) AS pkey, d.Description AS `Desc`, d.DeviceID, d.date, d.mobileno, d.Email,
+        d.Address, d.Organization, d.mobileLab, d.isRunning, IF(d.isRunning = 1, 'Running', 'Stopped') AS Status,
+        (SELECT l.NAME FROM RelDeviceLab r JOIN Lab l ON l.LABID = r.LabID WHERE r.deviceID = d.DeviceID LIMIT 1) AS labName,
+        (SELECT MAX(q.EmailDate) FROM DeviceQcData q WHERE q.DeviceID = d.DeviceID) AS TDATE
+    FROM Device d WHERE DeviceID IS NULL OR d.DeviceID = DeviceID ORDER BY d.pkey;
+END//
+
+CREATE PROCEDURE spGetAllDeviceDetails()
+BEGIN
+    CALL spDeviceDetails(NULL);
+END//
+
+CREATE PROCEDURE spGetAllDeviceDetailsFromDeviceID(IN WhereCluse VARCHAR(50))
+BEGIN
+    CALL spDeviceDetails(WhereCluse);
+END//
+
+CREATE PROCEDURE GetDeviceByDeviceId(IN DeviceID VARCHAR(50))
+BEGIN
+    CALL spDeviceDetails(DeviceID);
+END//
+
+-- A device by its key (DeviceDB.GetDeviceByPkey).
+CREATE PROCEDURE spGetDeviceDetailByPkey(IN pkey VARCHAR(20))
+BEGIN
+    DECLARE id VARCHAR(50);
+    SELECT d.DeviceID INTO id FROM Device d WHERE d.pkey = pkey;
+    IF id IS NOT NULL THEN
+        CALL spDeviceDetails(id);
+    END IF;
+END//
+
+-- Devices in the labs assigned to the user (Pkey), optionally only one DeviceID.
+CREATE PROCEDURE GetGetAllDeviceDetailsByUserID(IN Pkey VARCHAR(100), IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT CAST(d.pkey AS CHAR) AS pkey, d.Description AS `Desc`, d.DeviceID, d.date, d.mobileno, d.Email,
+        d.Address, d.Organization, d.mobileLab, d.isRunning, l.NAME AS labName
+    FROM Device d JOIN RelDeviceLab r ON r.deviceID = d.DeviceID
+        JOIN tblLabsAssignToUsers a ON a.LabIdPkey = r.LabID
+        LEFT JOIN Lab l ON l.LABID = r.LabID
+    WHERE a.UserIdPkey = Pkey AND (DeviceID IS NULL OR d.DeviceID = DeviceID) ORDER BY d.pkey;
+END//
+
+-- Devices with at least one calibration, TDATE the last one.
+CREATE PROCEDURE spGetAllCalibrateDeviceDetails()
+BEGIN
+    SELECT CAST(d.pkey AS CHAR) AS pkey, d.Description AS `Desc`, d.DeviceID, d.Organization, d.isRunning,
+        MAX(q.EmailDate) AS TDATE
+    FROM Device d JOIN DeviceQcData q ON q.DeviceID = d.DeviceID
+    GROUP BY d.pkey, d.Description, d.DeviceID, d.Organization, d.isRunning ORDER BY d.pkey;
+END//
+
+CREATE PROCEDURE spChangeDeviceStatus(IN DeviceId VARCHAR(50), IN isRunning INT)
+BEGIN
+    UPDATE Device d SET d.isRunning = isRunning WHERE d.DeviceID = DeviceId;
+END//
+
+CREATE PROCEDURE spGetDeviceStatusBtDeviceID(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT d.DeviceID, d.isRunning, IF(d.isRunning = 1, 'Running', 'Stopped') AS Status
+    FROM Device d WHERE d.DeviceID = DeviceID;
+END//
+
+-- Running status with the date of the last calibration (QC reading).
+CREATE PROCEDURE spGetDeviceControlStatusBtDeviceID(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT d.DeviceID, d.isRunning, IF(d.isRunning = 1, 'Running', 'Stopped') AS Status,
+        (SELECT MAX(q.EmailDate) FROM DeviceQcData q WHERE q.DeviceID = d.DeviceID) AS TDATE
+    FROM Device d WHERE d.DeviceID = DeviceID;
+END//
+
+-- A device's test results, newest first.
+CREATE PROCEDURE GetDeviceDataByID(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT t.DeviceID, t.sample, t.label, t.value, t.testdate FROM DeviceTestResult t
+    WHERE t.DeviceID = DeviceID ORDER BY t.testdate DESC, t.pkey;
+END//
+
+-- The latest result of each test of a device.
+CREATE PROCEDURE GetDeviceDataByIDvr1(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT t.DeviceID, t.sample, t.label, t.value, t.testdate FROM DeviceTestResult t
+    WHERE t.DeviceID = DeviceID AND t.testdate = (SELECT MAX(u.testdate) FROM DeviceTestResult u
+        WHERE u.DeviceID = t.DeviceID AND u.label = t.label)
+    ORDER BY t.label;
+END//
+
+-- A device's results on the day of TestDate.
+CREATE PROCEDURE GetDeviceDataByID_Date(IN DeviceID VARCHAR(50), IN TestDate DATETIME)
+BEGIN
+    SELECT t.DeviceID, t.sample, t.label, t.value, t.testdate FROM DeviceTestResult t
+    WHERE t.DeviceID = DeviceID AND DATE(t.testdate) = DATE(TestDate) ORDER BY t.testdate, t.pkey;
+END//
+
+-- The tests a device ran on the day of TestDate, or in its month when Type is 'Month'.
+CREATE PROCEDURE GetTestList(IN DeviceID VARCHAR(50), IN TestDate VARCHAR(30), IN Type VARCHAR(20))
+BEGIN
+    SELECT t.label, COUNT(*) AS TestCount, MAX(t.testdate) AS testdate FROM DeviceTestResult t
+    WHERE t.DeviceID = DeviceID AND IF(Type = 'Month', DATE_FORMAT(t.testdate, '%Y-%m') = DATE_FORMAT(TestDate, '%Y-%m'),
+        DATE(t.testdate) = DATE(TestDate))
+    GROUP BY t.label ORDER BY t.label;
+END//
+
+-- The QC readings of one QC type (Type) on the day of TestDate.
+CREATE PROCEDURE GetQCList(IN DeviceID VARCHAR(50), IN TestDate VARCHAR(30), IN Type VARCHAR(50))
+BEGIN
+    SELECT q.DeviceID, q.QcType, q.EmailDate, q.L1, q.L2, q.C1, q.C2, q.C3 FROM DeviceQcData q
+    WHERE q.DeviceID = DeviceID AND (Type IS NULL OR q.QcType = Type) AND DATE(q.EmailDate) = DATE(TestDate)
+    ORDER BY q.EmailDate;
+END//
+
+-- One QC value (OptionName: L1, L2, C1, C2 or C3) of a QC type over a date range, or over the last
+-- ten days when Last10Days is '1'.
+CREATE PROCEDURE GetQCValueList(IN DeviceID VARCHAR(50), IN QSStartDate DATETIME, IN QSEndDate DATETIME,
+    IN QcType VARCHAR(50), IN OptionName VARCHAR(10), IN Last10Days VARCHAR(10))
+BEGIN
+    SELECT q.EmailDate, q.QcType,
+        CASE OptionName WHEN 'L1' THEN q.L1 WHEN 'L2' THEN q.L2 WHEN 'C1' THEN q.C1 WHEN 'C2' THEN q.C2 WHEN 'C3' THEN q.C3 END AS Value
+    FROM DeviceQcData q
+    WHERE q.DeviceID = DeviceID AND q.QcType = QcType
+        AND IF(Last10Days = '1', q.EmailDate >= NOW() - INTERVAL 10 DAY, DATE(q.EmailDate) BETWEEN DATE(QSStartDate) AND DATE(QSEndDate))
+    ORDER BY q.EmailDate;
+END//
+
+CREATE PROCEDURE GetAllQCTest(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT q.DeviceID, q.QcType, q.EmailDate, q.L1, q.L2, q.C1, q.C2, q.C3 FROM DeviceQcData q
+    WHERE q.DeviceID = DeviceID ORDER BY q.EmailDate DESC;
+END//
+
+CREATE PROCEDURE getCalibrationDetailByDevice(IN deviceID VARCHAR(50))
+BEGIN
+    SELECT q.DeviceID, q.QcType, q.EmailDate AS TDATE, q.L1, q.L2, q.C1, q.C2, q.C3 FROM DeviceQcData q
+    WHERE q.DeviceID = deviceID ORDER BY q.EmailDate DESC;
+END//
+
+CREATE PROCEDURE getLastCalibrationByDevice(IN DeviceId VARCHAR(50))
+BEGIN
+    SELECT q.DeviceID, MAX(q.EmailDate) AS TDATE FROM DeviceQcData q WHERE q.DeviceID = DeviceId GROUP BY q.DeviceID;
+END//
+
+CREATE PROCEDURE spGetOrganizationList()
+BEGIN
+    SELECT DISTINCT d.Organization FROM Device d WHERE d.Organization IS NOT NULL ORDER BY d.Organization;
+END//
+
+-- DeviceIDs of the labs assigned to the user, or all of them when Pkey is NULL.
+CREATE PROCEDURE spGetAllDeviceID(IN Pkey VARCHAR(100))
+BEGIN
+    SELECT d.DeviceID FROM Device d
+    WHERE Pkey IS NULL OR d.DeviceID IN (SELECT r.deviceID FROM RelDeviceLab r
+        JOIN tblLabsAssignToUsers a ON a.LabIdPkey = r.LabID WHERE a.UserIdPkey = Pkey)
+    ORDER BY d.DeviceID;
+END//
+
+CREATE PROCEDURE spGetAllDeviceIDUsingOrganization(IN Organization VARCHAR(200))
+BEGIN
+    SELECT d.DeviceID FROM Device d WHERE Organization IS NULL OR d.Organization = Organization ORDER BY d.DeviceID;
+END//
+
+-- Per device: its details, number of results and last test date. DeviceIDs is a comma list.
+CREATE PROCEDURE spReportGetAllDevice(IN Pkey VARCHAR(100), IN DeviceIDs VARCHAR(4000))
+BEGIN
+    SELECT d.DeviceID, d.Organization, d.mobileLab, d.isRunning,
+        (SELECT COUNT(*) FROM DeviceTestResult t WHERE t.DeviceID = d.DeviceID) AS TestCount,
+        (SELECT MAX(t.testdate) FROM DeviceTestResult t WHERE t.DeviceID = d.DeviceID) AS LastTestDate
+    FROM Device d
+    WHERE (DeviceIDs IS NULL OR FIND_IN_SET(d.DeviceID, REPLACE(DeviceIDs, ' ', '')) > 0)
+        AND (Pkey IS NULL OR d.DeviceID IN (SELECT r.deviceID FROM RelDeviceLab r
+            JOIN tblLabsAssignToUsers a ON a.LabIdPkey = r.LabID WHERE a.UserIdPkey = Pkey))
+    ORDER BY d.DeviceID;
+END//
+
+-- Test results within the filters; Last10Days = '1' keeps the last ten days.
+CREATE PROCEDURE spReportGetAllTestResult(IN DeviceId VARCHAR(50), IN DateFrom VARCHAR(30), IN DateTo VARCHAR(30),
+    IN Last10Days VARCHAR(10))
+BEGIN
+    SELECT t.DeviceID, t.sample, t.label, t.value, t.testdate FROM DeviceTestResult t
+    WHERE (DeviceId IS NULL OR t.DeviceID = DeviceId)
+        AND (DateFrom IS NULL OR DATE(t.testdate) >= DATE(DateFrom))
+        AND (DateTo IS NULL OR DATE(t.testdate) <= DATE(DateTo))
+        AND (Last10Days IS NULL OR Last10Days <> '1' OR t.testdate >= NOW() - INTERVAL 10 DAY)
+    ORDER BY t.testdate, t.pkey;
+END//
+
+CREATE PROCEDURE spInsertDevicePhysicalLocation(IN DeviceID VARCHAR(50), IN Longitude DOUBLE, IN Latitude DOUBLE,
+    IN CreatedOn DATETIME)
+BEGIN
+    INSERT INTO DevicePhysicalLocation (DeviceID, Longitude, Latitude, CreatedOn)
+    VALUES (DeviceID, Longitude, Latitude, CreatedOn);
+END//
+
+CREATE PROCEDURE InsertDeviceQcData(IN DeviceID VARCHAR(50), IN L1 DOUBLE, IN L2 DOUBLE, IN C1 DOUBLE, IN C2 DOUBLE,
+    IN C3 DOUBLE, IN EmailDate DATETIME, IN QcType VARCHAR(50))
+BEGIN
+    INSERT INTO DeviceQcData (DeviceID, L1, L2, C1, C2, C3, EmailDate, QcType)
+    VALUES (DeviceID, L1, L2, C1, C2, C3, EmailDate, QcType)
+    ON DUPLICATE KEY UPDATE L1 = VALUES(L1), L2 = VALUES(L2), C1 = VALUES(C1), C2 = VALUES(C2), C3 = VALUES(C3);
+END//
+
+-- A device's QC readings of one type on the day of EmailDate.
+CREATE PROCEDURE GetDeviceQcData(IN DeviceID VARCHAR(50), IN EmailDate DATETIME, IN QcType VARCHAR(50))
+BEGIN
+    SELECT q.DeviceID, q.L1, q.L2, q.C1, q.C2, q.C3, q.EmailDate, q.QcType FROM DeviceQcData q
+    WHERE q.DeviceID = DeviceID AND DATE(q.EmailDate) = DATE(EmailDate) AND q.QcType = QcType ORDER BY q.EmailDate;
+END//
+
+-- IsNew = 1 adds a sample count; any other value updates the count for that sample, device and date.
+CREATE PROCEDURE spInsertOrUpdateEmailDetails(IN IsNew INT, IN sample VARCHAR(50), IN devideId VARCHAR(50),
+    IN date DATETIME, IN testCount INT, IN IsCalculated TINYINT(1))
+BEGIN
+    IF IsNew = 1 THEN
+        INSERT INTO EmailSample (sample, DeviceID, date, testCount, IsCalculated)
+        VALUES (sample, devideId, date, testCount, IsCalculated);
+    ELSE
+        UPDATE EmailSample e SET e.testCount = testCount, e.IsCalculated = IsCalculated
+        WHERE e.sample = sample AND e.DeviceID = devideId AND e.date = date;
+    END IF;
+END//
+
+CREATE PROCEDURE insertOrUpdateEmailAdd(IN email VARCHAR(200), IN password VARCHAR(200))
+BEGIN
+    IF EXISTS (SELECT 1 FROM EmailAccount) THEN
+        UPDATE EmailAccount a SET a.email = email, a.password = password;
+    ELSE
+        INSERT INTO EmailAccount (email, password) VALUES (email, password);
+    END IF;
+END//
+
+CREATE PROCEDURE getEmailAddress()
+BEGIN
+    SELECT a.email, a.password FROM EmailAccount a;
+END//
+
+-- Tests per sample of a device on a date.
+CREATE PROCEDURE getTestCountByDate(IN date VARCHAR(30), IN DeviceId VARCHAR(50))
+BEGIN
+    SELECT e.sample, SUM(e.testCount) AS TestCount FROM EmailSample e
+    WHERE e.DeviceID = DeviceId AND DATE(e.date) = DATE(date) GROUP BY e.sample ORDER BY e.sample;
+END//
+
+-- Tests per sample of a device in a month ('yyyy-MM').
+CREATE PROCEDURE getTestCountByMonth(IN month VARCHAR(30), IN DeviceId VARCHAR(50))
+BEGIN
+    SELECT e.sample, SUM(e.testCount) AS TestCount FROM EmailSample e
+    WHERE e.DeviceID = DeviceId AND DATE_FORMAT(e.date, '%Y-%m') = TRIM(month) GROUP BY e.sample ORDER BY e.sample;
+END//
+
+-- A device's tests month by month.
+CREATE PROCEDURE CompareResultsByDeviceID(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT DATE_FORMAT(e.date, '%Y-%m') AS month, SUM(e.testCount) AS TestCount FROM EmailSample e
+    WHERE e.DeviceID = DeviceID GROUP BY DATE_FORMAT(e.date, '%Y-%m') ORDER BY month;
+END//
+
+-- A device's tests day by day within a month ('yyyy-MM').
+CREATE PROCEDURE CompareResultsByMonth(IN DeviceID VARCHAR(50), IN month VARCHAR(30))
+BEGIN
+    SELECT DATE(e.date) AS testdate, SUM(e.testCount) AS TestCount FROM EmailSample e
+    WHERE e.DeviceID = DeviceID AND DATE_FORMAT(e.date, '%Y-%m') = month GROUP BY DATE(e.date) ORDER BY testdate;
+END//
+
+-- A device's tests day by day from fromDate to toDate.
+CREATE PROCEDURE CompareResultsByDate(IN DeviceID VARCHAR(50), IN toDate VARCHAR(30), IN fromDate VARCHAR(30))
+BEGIN
+    SELECT DATE(e.date) AS testdate, SUM(e.testCount) AS TestCount FROM EmailSample e
+    WHERE e.DeviceID = DeviceID AND DATE(e.date) BETWEEN DATE(fromDate) AND DATE(toDate)
+    GROUP BY DATE(e.date) ORDER BY testdate;
+END//
+
+-- Credit used by a device: its tests priced at the device's test rates.
+CREATE PROCEDURE GetUsedCreditDetails(IN DeviceID VARCHAR(50))
+BEGIN
+    DECLARE tests INT;
+    DECLARE credit DECIMAL(18,2);
+    SELECT COALESCE(SUM(e.testCount), 0), COALESCE(SUM(e.testCount * COALESCE(r.rate, 0)), 0) INTO tests, credit
+    FROM EmailSample e LEFT JOIN TestRate r ON r.DeviceID = e.DeviceID AND r.sampleId = e.sample
+    WHERE e.DeviceID = DeviceID;
+    SELECT DeviceID AS DeviceID, credit AS UsedCredit, tests AS TestCount;
+END//
+
+-- A device's sample counts since its last payment (top-up).
+CREATE PROCEDURE spgetDeviceTestDetailsAfterTopup(IN DeviceID VARCHAR(50))
+BEGIN
+    SELECT e.sample, e.date, e.testCount FROM EmailSample e
+    WHERE e.DeviceID = DeviceID
+        AND e.date >= COALESCE((SELECT MAX(p.PayDate) FROM OperatorPayment p WHERE p.DeviceID = DeviceID), '1000-01-01')
+    ORDER BY e.date, e.sample;
+END//
+
+-- One sample's test counts on a device, date by date.
+CREATE PROCEDURE GetDateWiseTestBySampleId(IN sample VARCHAR(50), IN device VARCHAR(50))
+BEGIN
+    SELECT e.sample, e.date AS testdate, e.testCount AS TestCount FROM EmailSample e
+    WHERE e.sample = sample AND e.DeviceID = device ORDER BY e.date;
+END//
+
+CREATE PROCEDURE InsertOperatorPaymentDetails(IN DeviceID VARCHAR(50), IN paidAmt DECIMAL(18,2), IN payDate DATETIME,
+    IN PaymentMode VARCHAR(50), IN BalAmt DECIMAL(18,2), IN TotalCredit DECIMAL(18,2), IN UsedCredit DECIMAL(18,2))
+BEGIN
+    INSERT INTO OperatorPayment (DeviceID, PaidAmt, PayDate, PaymentMode, BalAmt, TotalCredit, UsedCredit)
+    VALUES (DeviceID, paidAmt, payDate, PaymentMode, BalAmt, TotalCredit, UsedCredit);
+END//
+
+-- Payments of the devices assigned to a lab.
+CREATE PROCEDURE spGetPaymentDetailsBylabid(IN labid VARCHAR(50))
+BEGIN
+    SELECT p.DeviceID, p.PaidAmt, p.PayDate, p.PaymentMode, p.BalAmt AS Balnc, p.TotalCredit, p.UsedCredit
+    FROM OperatorPayment p JOIN RelDeviceLab r ON r.deviceID = p.DeviceID
+    WHERE r.LabID = labid ORDER BY p.PayDate, p.pkey;
+END//
+
+-- A device's balance: its latest payment row.
+CREATE PROCEDURE spGetBanlceDetailsbyDevice(IN deviceID VARCHAR(50))
+BEGIN
+    SELECT p.DeviceID, p.PaidAmt, p.PayDate, p.PaymentMode, p.BalAmt AS Balnc, p.TotalCredit, p.UsedCredit
+    FROM OperatorPayment p WHERE p.DeviceID = deviceID ORDER BY p.pkey DESC LIMIT 1;
+END//
+
+CREATE PROCEDURE UpdateBalanceDetails(IN DeviceID VARCHAR(50), IN BalAmt DECIMAL(18,2), IN UsedCredit DECIMAL(18,2))
+BEGIN
+    UPDATE OperatorPayment p SET p.BalAmt = BalAmt, p.UsedCredit = UsedCredit
+    WHERE p.pkey = (SELECT MAX(q.pkey) FROM OperatorPayment q WHERE q.DeviceID = DeviceID);
+END//
+
+CREATE PROCEDURE InsertOrUpdateTestRates(IN deviceid VARCHAR(50), IN sampleId VARCHAR(50), IN rate DECIMAL(18,2))
+BEGIN
+    INSERT INTO TestRate (DeviceID, sampleId, rate) VALUES (deviceid, sampleId, rate)
+    ON DUPLICATE KEY UPDATE rate = VALUES(rate);
+END//
+
+CREATE PROCEDURE GetTestRateBySampleId(IN sample VARCHAR(50), IN device VARCHAR(50))
+BEGIN
+    SELECT r.rate, r.DeviceID, r.sampleId FROM TestRate r WHERE r.sampleId = sample AND r.DeviceID = device;
+END//
+
+CREATE PROCEDURE spGetAllDevices()
+BEGIN
+    SELECT d.DeviceID, d.Organization FROM Device d ORDER BY d.DeviceID;
+END//
+
+-- The tests that can be rated: the health samples of the master data.
+CREATE PROCEDURE getAllTestNames()
+BEGIN
+    SELECT h.HealthSample AS sampleId, h.HSFullName AS TestName FROM HealthSampleMasterData h ORDER BY h.HealthSample;
+END//
+
+-- Labs, events and assignments ------------------------------------------------------------------
+
+CREATE TABLE Lab (
+    LABID VARCHAR(50) PRIMARY KEY,
+    NAME VARCHAR(200) NOT NULL,
+    EMAILID VARCHAR(200),
+    address VARCHAR(500),
+    LICENCENO VARCHAR(100)
+)//
+CREATE TABLE RelDeviceLab (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    deviceID VARCHAR(50) NOT NULL,
+    LabID VARCHAR(50) NOT NULL
+)//
+CREATE TABLE LabRate (
+    LabID VARCHAR(50) NOT NULL,
+    testid VARCHAR(50) NOT NULL,
+    TestName VARCHAR(200),
+    rate DOUBLE,
+    PRIMARY KEY (LabID, testid)
+)//
+
+CREATE PROCEDURE getAllTestRateByLabID(IN LabID VARCHAR(50))
+BEGIN
+    SELECT r.LabID AS LABID, r.TestName, r.rate AS BasedPrice, r.testid AS TestCode FROM LabRate r
+    WHERE r.LabID = LabID ORDER BY r.testid;
+END//
+
+CREATE PROCEDURE spInsertOrUpdateRelDeviceLab(IN pkey VARCHAR(20), IN DeviceId VARCHAR(50), IN LabID VARCHAR(50))
+BEGIN
+    IF EXISTS (SELECT 1 FROM RelDeviceLab r WHERE r.pkey = pkey) THEN
+        UPDATE RelDeviceLab r SET r.deviceID = DeviceId, r.LabID = LabID WHERE r.pkey = pkey;
+    ELSE
+        INSERT INTO RelDeviceLab (deviceID, LabID) VALUES (DeviceId, LabID);
+    END IF;
+END//

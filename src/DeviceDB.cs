@@ -790,7 +790,7 @@ namespace dorreVex.DB
         }
 
         /// <summary>
-        /// Calls spGetEventDetailByPkey and maps the result as a Device. Returns null when nothing
+        /// Calls spGetDeviceDetailByPkey and maps the result as a Device. Returns null when nothing
         /// is found, and the last row when there are several.
         /// </summary>
         public static dorreVex.BO.Device GetDeviceByPkey(string pkey)
@@ -800,7 +800,7 @@ namespace dorreVex.DB
             {
                 try
                 {
-                    using (SqlCommand oCommand = new SqlCommand("spGetEventDetailByPkey", oConnection))
+                    using (SqlCommand oCommand = new SqlCommand("spGetDeviceDetailByPkey", oConnection))
                     {
                         oCommand.CommandType = CommandType.StoredProcedure;
 

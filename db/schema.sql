@@ -829,3 +829,370 @@ BEGIN
         INSERT INTO RelDeviceLab (deviceID, LabID) VALUES (DeviceId, LabID);
     END IF;
 END//
+
+CREATE TABLE LabRevenue (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    LabID VARCHAR(50) NOT NULL,
+    userid VARCHAR(100),
+    revenue_type VARCHAR(50),
+    testid VARCHAR(50),
+    rate DOUBLE,
+    ActualPrice DECIMAL(18,2),
+    revenue DECIMAL(18,2),
+    CreatedDate DATETIME
+)//
+CREATE TABLE ReportPdf (
+    PCODE VARCHAR(50) NOT NULL,
+    LABID VARCHAR(50) NOT NULL,
+    PdfBytes LONGBLOB,
+    PRIMARY KEY (PCODE, LABID)
+)//
+CREATE TABLE Event (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    Description VARCHAR(500),
+    eventname VARCHAR(200) NOT NULL,
+    FromDate DATETIME,
+    ToDate DATETIME,
+    State VARCHAR(100),
+    CountryId VARCHAR(50),
+    ZipCode VARCHAR(20),
+    District VARCHAR(100),
+    Village VARCHAR(100)
+)//
+-- A patient (UserId = UserRegistration.pid) registered at an event, or at a lab: the code puts
+-- either key in EventId. PCODE and LABNO are the patient code and lab number of that registration.
+CREATE TABLE UserEvent (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    EventId VARCHAR(50) NOT NULL,
+    UserId VARCHAR(50) NOT NULL,
+    PCODE VARCHAR(50),
+    LABNO VARCHAR(50),
+    TDATE DATETIME NOT NULL
+)//
+-- Operators (UserProfile.Pkey) assigned to events and to labs.
+CREATE TABLE RelUserEvent (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    eventID VARCHAR(50) NOT NULL,
+    operatorID VARCHAR(100) NOT NULL
+)//
+CREATE TABLE RelUserLab (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    labid VARCHAR(50) NOT NULL,
+    operatorID VARCHAR(100) NOT NULL
+)//
+CREATE TABLE OperatorLogo (
+    pkey VARCHAR(50) PRIMARY KEY,
+    Logo LONGTEXT,
+    RequestDate DATETIME
+)//
+
+CREATE PROCEDURE spGetAllLabs()
+BEGIN
+    SELECT l.NAME, l.LABID, l.EMAILID, l.address, l.LICENCENO FROM Lab l ORDER BY l.NAME, l.LABID;
+END//
+
+-- isnew = 1 adds a revenue entry; any other value updates the lab's entry for that test and type.
+CREATE PROCEDURE spInsertOrUpdateLabRevenue(IN LabID VARCHAR(50), IN userid VARCHAR(100), IN type VARCHAR(50),
+    IN testid VARCHAR(50), IN rate DOUBLE, IN ActualPrice DECIMAL(18,2), IN revenue DECIMAL(18,2),
+    IN CreatedDate DATETIME, IN isnew INT)
+BEGIN
+    IF isnew = 1 THEN
+        INSERT INTO LabRevenue (LabID, userid, revenue_type, testid, rate, ActualPrice, revenue, CreatedDate)
+        VALUES (LabID, userid, type, testid, rate, ActualPrice, revenue, CreatedDate);
+    ELSE
+        UPDATE LabRevenue r SET r.userid = userid, r.rate = rate, r.ActualPrice = ActualPrice, r.revenue = revenue,
+            r.CreatedDate = CreatedDate
+        WHERE r.LabID = LabID AND r.testid = testid AND r.revenue_type = type;
+    END IF;
+END//
+
+-- Sets the revenue of every entry of a lab with that revenue type.
+CREATE PROCEDURE spUpdatelabdetregByRevenue(IN LabID VARCHAR(50), IN revenue_type VARCHAR(50), IN revenue DECIMAL(18,2),
+    IN last_update DATETIME)
+BEGIN
+    UPDATE LabRevenue r SET r.revenue = revenue, r.CreatedDate = last_update
+    WHERE r.LabID = LabID AND r.revenue_type = revenue_type;
+END//
+
+-- Without a testid this removes all of the lab's rates; otherwise isnew = 1 adds a rate and any
+-- other value updates it.
+CREATE PROCEDURE spInsertOrUpdateLabRate(IN LabID VARCHAR(50), IN testid VARCHAR(50), IN rate DOUBLE,
+    IN testname VARCHAR(200), IN isnew INT)
+BEGIN
+    IF testid IS NULL THEN
+        DELETE FROM LabRate WHERE LabRate.LabID = LabID;
+    ELSEIF isnew = 1 THEN
+        INSERT INTO LabRate (LabID, testid, TestName, rate) VALUES (LabID, testid, testname, rate);
+    ELSE
+        UPDATE LabRate r SET r.TestName = testname, r.rate = rate WHERE r.LabID = LabID AND r.testid = testid;
+    END IF;
+END//
+
+CREATE PROCEDURE spEventDetails(IN pkey VARCHAR(20))
+BEGIN
+    SELECT CAST(e.pkey AS CHAR) AS pkey, e.Description, e.eventname, e.FromDate, e.ToDate, e.State, e.CountryId,
+        e.ZipCode, e.District, e.Village
+    FROM Event e WHERE pkey IS NULL OR e.pkey = pkey ORDER BY e.pkey;
+END//
+
+CREATE PROCEDURE spGetAllEvents()
+BEGIN
+    CALL spEventDetails(NULL);
+END//
+
+CREATE PROCEDURE spGetEventDetailByPkey(IN pkey VARCHAR(20))
+BEGIN
+    CALL spEventDetails(pkey);
+END//
+
+-- IsNew = 1 creates an event; any other value updates the event with that Pkey.
+CREATE PROCEDURE spInsertOrUpdateEvents(IN Pkey INT, IN Description VARCHAR(500), IN eventname VARCHAR(200),
+    IN Fromdate DATETIME, IN ToDate DATETIME, IN State VARCHAR(100), IN CountryId VARCHAR(50), IN IsNew INT,
+    IN ZipCode VARCHAR(20), IN District VARCHAR(100), IN Village VARCHAR(100))
+BEGIN
+    IF IsNew = 1 THEN
+        INSERT INTO Event (Description, eventname, FromDate, ToDate, State, CountryId, ZipCode, District, Village)
+        VALUES (Description, eventname, Fromdate, ToDate, State, CountryId, ZipCode, District, Village);
+    ELSE
+        UPDATE Event e SET e.Description = Description, e.eventname = eventname, e.FromDate = Fromdate,
+            e.ToDate = ToDate, e.State = State, e.CountryId = CountryId, e.ZipCode = ZipCode,
+            e.District = District, e.Village = Village
+        WHERE e.pkey = Pkey;
+    END IF;
+END//
+
+-- Registers a patient at an event (or lab); an existing pkey moves that registration.
+CREATE PROCEDURE spInsertOrUPdateUserEvent(IN pkey VARCHAR(20), IN eventId VARCHAR(50), IN UserId VARCHAR(50))
+BEGIN
+    IF EXISTS (SELECT 1 FROM UserEvent u WHERE u.pkey = pkey) THEN
+        UPDATE UserEvent u SET u.EventId = eventId, u.UserId = UserId WHERE u.pkey = pkey;
+    ELSE
+        INSERT INTO UserEvent (EventId, UserId, TDATE) VALUES (eventId, UserId, NOW());
+        UPDATE UserEvent u SET u.PCODE = CONCAT('PC', u.pkey), u.LABNO = CAST(u.pkey AS CHAR)
+        WHERE u.pkey = LAST_INSERT_ID();
+    END IF;
+END//
+
+-- Registrations with their patient, event or lab name, filtered by whichever argument is not NULL.
+CREATE PROCEDURE spUserEvents(IN mobno VARCHAR(30), IN eventname VARCHAR(200), IN labname VARCHAR(200),
+    IN fromDate DATETIME, IN toDate DATETIME)
+BEGIN
+    SELECT u.UserId, COALESCE(e.eventname, l.NAME) AS eventname, COALESCE(e.eventname, l.NAME) AS lab,
+        CAST(u.pkey AS CHAR) AS pkey, u.PCODE, u.EventId, u.LABNO, u.TDATE, r.UserName AS Name, r.District,
+        r.Village, r.Email, r.phone AS MOBILE, r.sync, r.TDATE AS Regdate, r.Height AS HEIGHT,
+        r.Weight AS WEIGHT, r.Diet AS DIET, r.Sex, r.Address AS address, r.BMI, r.Age AS AGE, r.BP AS Bp,
+        r.Country, r.State
+    FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
+        LEFT JOIN Event e ON CAST(e.pkey AS CHAR) = u.EventId
+        LEFT JOIN Lab l ON l.LABID = u.EventId
+    WHERE (mobno IS NULL OR r.phone = mobno) AND (eventname IS NULL OR e.eventname = eventname)
+        AND (labname IS NULL OR l.NAME = labname) AND (fromDate IS NULL OR u.TDATE >= fromDate)
+        AND (toDate IS NULL OR u.TDATE <= toDate)
+    ORDER BY u.pkey;
+END//
+
+CREATE PROCEDURE spGetAllUserEventByMobileNo(IN mobno VARCHAR(30))
+BEGIN
+    CALL spUserEvents(mobno, NULL, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE spGetAllUserEventDetailByMobileNo(IN mobno VARCHAR(30))
+BEGIN
+    CALL spUserEvents(mobno, NULL, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE spGetAllUserByEvent(IN Event VARCHAR(200))
+BEGIN
+    CALL spUserEvents(NULL, Event, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE spGetAllUserByDate(IN fromDate DATETIME, IN toDate DATETIME)
+BEGIN
+    CALL spUserEvents(NULL, NULL, NULL, fromDate, toDate);
+END//
+
+CREATE PROCEDURE spGetAllUserByLab(IN lab VARCHAR(200))
+BEGIN
+    CALL spUserEvents(NULL, NULL, lab, NULL, NULL);
+END//
+
+-- Patients of an event; with LabId, only those with a report at that lab.
+CREATE PROCEDURE sp_selectuserbyeventid(IN EventId VARCHAR(50), IN LabId VARCHAR(50))
+BEGIN
+    SELECT u.UserId, u.PCODE, u.LABNO, u.TDATE, r.UserName AS Name, r.phone AS MOBILE, r.Sex, r.Age AS AGE
+    FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
+    WHERE u.EventId = EventId
+        AND (LabId IS NULL OR EXISTS (SELECT 1 FROM ReportPdf p WHERE p.PCODE = u.PCODE AND p.LABID = LabId))
+    ORDER BY u.pkey;
+END//
+
+-- Patients registered at a lab between two dates.
+CREATE PROCEDURE sp_selectUserByDate(IN `from` VARCHAR(30), IN `to` VARCHAR(30), IN Labid VARCHAR(50))
+BEGIN
+    SELECT u.UserId, u.PCODE, u.LABNO, u.TDATE, r.UserName AS Name, r.phone AS MOBILE
+    FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
+    WHERE u.EventId = Labid AND DATE(u.TDATE) BETWEEN DATE(`from`) AND DATE(`to`) ORDER BY u.pkey;
+END//
+
+-- Patients registered at an event between two dates.
+CREATE PROCEDURE sp_selectEventUserByDate(IN `from` VARCHAR(30), IN `to` VARCHAR(30), IN EventId VARCHAR(50))
+BEGIN
+    SELECT u.UserId, u.PCODE, u.LABNO, u.TDATE, r.UserName AS Name, r.phone AS MOBILE
+    FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
+    WHERE u.EventId = EventId AND DATE(u.TDATE) BETWEEN DATE(`from`) AND DATE(`to`) ORDER BY u.pkey;
+END//
+
+CREATE PROCEDURE spDeleteRelDeviceLab(IN LabID VARCHAR(50))
+BEGIN
+    DELETE FROM RelDeviceLab WHERE RelDeviceLab.LabID = LabID;
+END//
+
+-- Device assignments with the lab and the device's organization, filtered by whichever argument
+-- is not NULL: a lab, a user (labs assigned to the user) or an operator (labs of the operator).
+CREATE PROCEDURE spDeviceLabs(IN labid VARCHAR(50), IN userid VARCHAR(100), IN operatorid VARCHAR(100))
+BEGIN
+    SELECT CAST(r.pkey AS CHAR) AS pkey, r.LabID, r.deviceID AS DeviceId, d.Organization, l.NAME
+    FROM RelDeviceLab r LEFT JOIN Device d ON d.DeviceID = r.deviceID LEFT JOIN Lab l ON l.LABID = r.LabID
+    WHERE (labid IS NULL OR r.LabID = labid)
+        AND (userid IS NULL OR r.LabID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = userid))
+        AND (operatorid IS NULL OR r.LabID IN (SELECT o.labid FROM RelUserLab o WHERE o.operatorID = operatorid))
+    ORDER BY r.pkey;
+END//
+
+CREATE PROCEDURE spAssignedDevices()
+BEGIN
+    CALL spDeviceLabs(NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE GetLabsByUserID(IN Pkey VARCHAR(100))
+BEGIN
+    CALL spDeviceLabs(NULL, Pkey, NULL);
+END//
+
+CREATE PROCEDURE GetDeviceListByLabID(IN labid VARCHAR(50))
+BEGIN
+    CALL spDeviceLabs(labid, NULL, NULL);
+END//
+
+CREATE PROCEDURE getAssignedDevicesByOperator(IN OperatorId VARCHAR(100))
+BEGIN
+    CALL spDeviceLabs(NULL, NULL, OperatorId);
+END//
+
+-- Assigns an operator to an event; an existing pkey moves that assignment.
+CREATE PROCEDURE spInsertOrUpdateRelUserEve(IN pkey VARCHAR(20), IN eventID VARCHAR(50), IN operatorID VARCHAR(100))
+BEGIN
+    IF EXISTS (SELECT 1 FROM RelUserEvent r WHERE r.pkey = pkey) THEN
+        UPDATE RelUserEvent r SET r.eventID = eventID, r.operatorID = operatorID WHERE r.pkey = pkey;
+    ELSE
+        INSERT INTO RelUserEvent (eventID, operatorID) VALUES (eventID, operatorID);
+    END IF;
+END//
+
+CREATE PROCEDURE spInsertOrUpdateRelUserLab(IN pkey VARCHAR(20), IN labid VARCHAR(50), IN operatorID VARCHAR(100))
+BEGIN
+    IF EXISTS (SELECT 1 FROM RelUserLab r WHERE r.pkey = pkey) THEN
+        UPDATE RelUserLab r SET r.labid = labid, r.operatorID = operatorID WHERE r.pkey = pkey;
+    ELSE
+        INSERT INTO RelUserLab (labid, operatorID) VALUES (labid, operatorID);
+    END IF;
+END//
+
+-- Operator assignments: column eventname carries the event's or the lab's key, UserName the
+-- operator's key (the user name of the operator's account) and Operator the operator's name.
+CREATE PROCEDURE spOperatorEvents(IN eventid VARCHAR(50), IN operatorid VARCHAR(100))
+BEGIN
+    SELECT r.eventID AS eventname, NULL AS LabId, e.eventname AS labName, r.operatorID AS UserName,
+        CAST(r.pkey AS CHAR) AS pkey, p.UserName AS Operator, e.FromDate, e.ToDate
+    FROM RelUserEvent r LEFT JOIN Event e ON CAST(e.pkey AS CHAR) = r.eventID LEFT JOIN UserProfile p ON p.Pkey = r.operatorID
+    WHERE (eventid IS NULL OR r.eventID = eventid) AND (operatorid IS NULL OR r.operatorID = operatorid)
+    ORDER BY r.pkey;
+END//
+
+CREATE PROCEDURE spOperatorLabs(IN labid VARCHAR(50), IN operatorid VARCHAR(100))
+BEGIN
+    SELECT r.labid AS eventname, r.labid AS LabId, l.NAME AS labName, r.operatorID AS UserName,
+        CAST(r.pkey AS CHAR) AS pkey, p.UserName AS Operator
+    FROM RelUserLab r LEFT JOIN Lab l ON l.LABID = r.labid LEFT JOIN UserProfile p ON p.Pkey = r.operatorID
+    WHERE (labid IS NULL OR r.labid = labid) AND (operatorid IS NULL OR r.operatorID = operatorid)
+    ORDER BY r.pkey;
+END//
+
+-- Every operator assignment, to events and then to labs, in one result.
+CREATE PROCEDURE spAssignedOperator()
+BEGIN
+    SELECT r.eventID AS eventname, NULL AS LabId, e.eventname AS labName, r.operatorID AS UserName,
+        CAST(r.pkey AS CHAR) AS pkey, p.UserName AS Operator
+    FROM RelUserEvent r LEFT JOIN Event e ON CAST(e.pkey AS CHAR) = r.eventID LEFT JOIN UserProfile p ON p.Pkey = r.operatorID
+    UNION ALL
+    SELECT r.labid, r.labid, l.NAME, r.operatorID, CAST(r.pkey AS CHAR), p.UserName
+    FROM RelUserLab r LEFT JOIN Lab l ON l.LABID = r.labid LEFT JOIN UserProfile p ON p.Pkey = r.operatorID;
+END//
+
+CREATE PROCEDURE spGetAllOperatorByEventId(IN event VARCHAR(50))
+BEGIN
+    CALL spOperatorEvents(event, NULL);
+END//
+
+CREATE PROCEDURE spGetAllEventByOperatorId(IN OperatorId VARCHAR(100))
+BEGIN
+    CALL spOperatorEvents(NULL, OperatorId);
+END//
+
+-- The events of an operator, with their details.
+CREATE PROCEDURE proc_selectevent(IN OperatorId VARCHAR(100))
+BEGIN
+    SELECT CAST(e.pkey AS CHAR) AS pkey, e.eventname, e.Description, e.FromDate, e.ToDate
+    FROM RelUserEvent r JOIN Event e ON CAST(e.pkey AS CHAR) = r.eventID
+    WHERE r.operatorID = OperatorId ORDER BY e.pkey;
+END//
+
+CREATE PROCEDURE spGetAllLabByOperatorId(IN OperatorId VARCHAR(100))
+BEGIN
+    CALL spOperatorLabs(NULL, OperatorId);
+END//
+
+-- The labs of an operator.
+CREATE PROCEDURE sp_getlabbyoperator(IN OperatorId VARCHAR(100))
+BEGIN
+    SELECT l.LABID, l.NAME, l.address FROM RelUserLab r JOIN Lab l ON l.LABID = r.labid
+    WHERE r.operatorID = OperatorId ORDER BY l.LABID;
+END//
+
+CREATE PROCEDURE spGetAllOperatorByLabId(IN lab VARCHAR(50))
+BEGIN
+    CALL spOperatorLabs(lab, NULL);
+END//
+
+CREATE PROCEDURE DeleteLabsByUser(IN UserIDPkey VARCHAR(100))
+BEGIN
+    DELETE FROM tblLabsAssignToUsers WHERE tblLabsAssignToUsers.UserIdPkey = UserIDPkey;
+END//
+
+CREATE PROCEDURE CreateAssignLab(IN LabIDPKey VARCHAR(50), IN UserIDPkey VARCHAR(100))
+BEGIN
+    INSERT INTO tblLabsAssignToUsers (LabIdPkey, UserIdPkey) VALUES (LabIDPKey, UserIDPkey);
+END//
+
+CREATE PROCEDURE spDeleteLogoRecords()
+BEGIN
+    DELETE FROM OperatorLogo;
+END//
+
+CREATE PROCEDURE spInsertOrUpdateLogos(IN pkey VARCHAR(50), IN Logo LONGTEXT, IN RequestDate DATETIME)
+BEGIN
+    INSERT INTO OperatorLogo (pkey, Logo, RequestDate) VALUES (COALESCE(pkey, UUID()), Logo, RequestDate)
+    ON DUPLICATE KEY UPDATE Logo = VALUES(Logo), RequestDate = VALUES(RequestDate);
+END//
+
+CREATE PROCEDURE spSelectLogoRecords()
+BEGIN
+    SELECT o.pkey, o.Logo, o.RequestDate FROM OperatorLogo o;
+END//
+
+-- A lab's report header (its name, address, e-mail and licence) and footer (the operator logo).
+CREATE PROCEDURE sproc_GetReportheaderfooterbyLabid(IN labid VARCHAR(50))
+BEGIN
+    SELECT l.NAME, l.address, l.EMAILID, l.LICENCENO FROM Lab l WHERE l.LABID = labid;
+    SELECT o.Logo, o.RequestDate FROM OperatorLogo o;
+END//

@@ -1196,3 +1196,424 @@ BEGIN
     SELECT l.NAME, l.address, l.EMAILID, l.LICENCENO FROM Lab l WHERE l.LABID = labid;
     SELECT o.Logo, o.RequestDate FROM OperatorLogo o;
 END//
+
+-- Accounts reports (AccountDB) --------------------------------------------------------------------
+-- They read the registrations (UserEvent: a patient at an event or a lab, the code puts either
+-- key in EventId), patients, health-sample results, labs, lab rates and lab revenue. Consultants,
+-- panels and collections are written by no other job and have tables of their own.
+
+CREATE TABLE Consultant (
+    RefId VARCHAR(50) PRIMARY KEY,
+    Name VARCHAR(200) NOT NULL,
+    Phone VARCHAR(30),
+    LabID VARCHAR(50),
+    Commission DECIMAL(5,2) NOT NULL DEFAULT 0
+)//
+CREATE TABLE Panel (
+    PanelId VARCHAR(50) PRIMARY KEY,
+    PanelName VARCHAR(200) NOT NULL,
+    Price DECIMAL(18,2)
+)//
+-- The tests (HealthSampleMasterData.HealthSample) of a panel.
+CREATE TABLE PanelTest (
+    PanelId VARCHAR(50) NOT NULL,
+    testid VARCHAR(50) NOT NULL,
+    PRIMARY KEY (PanelId, testid)
+)//
+-- Money collected from a patient at a lab, referred by a consultant, for a panel.
+CREATE TABLE Collection (
+    pkey INT AUTO_INCREMENT PRIMARY KEY,
+    Pid VARCHAR(50) NOT NULL,
+    LabID VARCHAR(50),
+    RefId VARCHAR(50),
+    PanelId VARCHAR(50),
+    PayMode VARCHAR(50),
+    Amount DECIMAL(18,2) NOT NULL,
+    PayDate DATETIME NOT NULL
+)//
+
+-- Registrations with their patient, filtered by whichever argument is not NULL (Useridpkey: the
+-- labs assigned to that user), one page of them (take NULL: all), then the total count.
+CREATE PROCEDURE spPatientInfo(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200), IN Eventid VARCHAR(50),
+    IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME, IN Pid VARCHAR(50), IN skip BIGINT, IN take BIGINT)
+BEGIN
+    DECLARE n BIGINT DEFAULT COALESCE(take, 1000000000);
+    SELECT r.pid, u.PCODE, u.LABNO, r.UserName AS Name, r.phone, r.Email, r.Sex, r.Age, r.Address, u.EventId,
+        COALESCE(e.eventname, l.NAME) AS eventname, u.TDATE
+    FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
+        LEFT JOIN Event e ON CAST(e.pkey AS CHAR) = u.EventId LEFT JOIN Lab l ON l.LABID = u.EventId
+    WHERE (Useridpkey IS NULL OR u.EventId IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', r.UserName, r.phone, u.PCODE) LIKE CONCAT('%', Search, '%'))
+        AND (Eventid IS NULL OR u.EventId = Eventid) AND (LabId IS NULL OR u.EventId = LabId)
+        AND (`from` IS NULL OR u.TDATE >= `from`) AND (`to` IS NULL OR u.TDATE < `to` + INTERVAL 1 DAY)
+        AND (Pid IS NULL OR r.pid = Pid)
+    ORDER BY u.pkey LIMIT skip, n;
+    SELECT COUNT(*) FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
+    WHERE (Useridpkey IS NULL OR u.EventId IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', r.UserName, r.phone, u.PCODE) LIKE CONCAT('%', Search, '%'))
+        AND (Eventid IS NULL OR u.EventId = Eventid) AND (LabId IS NULL OR u.EventId = LabId)
+        AND (`from` IS NULL OR u.TDATE >= `from`) AND (`to` IS NULL OR u.TDATE < `to` + INTERVAL 1 DAY)
+        AND (Pid IS NULL OR r.pid = Pid);
+END//
+
+CREATE PROCEDURE sp_getPatientInfo(IN Page BIGINT, IN RecsPerPage BIGINT, IN Search VARCHAR(200), IN Eventid VARCHAR(50),
+    IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spPatientInfo(NULL, Search, Eventid, LabId, `from`, `to`, NULL, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+CREATE PROCEDURE sp_getPatientInfoByLabsAssigned(IN Useridpkey VARCHAR(100), IN Page BIGINT, IN RecsPerPage BIGINT,
+    IN Search VARCHAR(200), IN Eventid VARCHAR(50), IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spPatientInfo(Useridpkey, Search, Eventid, LabId, `from`, `to`, NULL, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+CREATE PROCEDURE sp_getPatientInfo_byDate(IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spPatientInfo(NULL, NULL, NULL, NULL, `from`, `to`, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getPatientInfo_EventId(IN Eventid VARCHAR(50))
+BEGIN
+    CALL spPatientInfo(NULL, NULL, Eventid, NULL, NULL, NULL, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getPatientInfo_LabId(IN LabId VARCHAR(50))
+BEGIN
+    CALL spPatientInfo(NULL, NULL, NULL, LabId, NULL, NULL, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getPatientInfo_byEventId_byDate(IN Eventid VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spPatientInfo(NULL, NULL, Eventid, NULL, `from`, `to`, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getPatientInfo_byLab_byDate(IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spPatientInfo(NULL, NULL, NULL, LabId, `from`, `to`, NULL, 0, NULL);
+END//
+
+-- A patient's registration with every detail, for the popup.
+CREATE PROCEDURE sp_get_clientinfo(IN pid VARCHAR(50))
+BEGIN
+    SELECT r.pid, r.UserName AS Name, r.Email, r.phone, r.Sex, r.Age, r.Height, r.Weight, r.BMI, r.BP, r.Diet,
+        r.Address, r.Country, r.State, r.District, r.Village, r.TDATE
+    FROM UserRegistration r WHERE r.pid = pid;
+END//
+
+-- Health-sample results of patients with the test's name and the lab's rate for it, filtered like
+-- spPatientInfo, one page (take NULL: all), then the total count.
+CREATE PROCEDURE spTestDetails(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200), IN Eventid VARCHAR(50),
+    IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME, IN Pid VARCHAR(50), IN skip BIGINT, IN take BIGINT)
+BEGIN
+    DECLARE n BIGINT DEFAULT COALESCE(take, 1000000000);
+    SELECT r.pid, u.PCODE, r.UserName AS Name, u.EventId, COALESCE(e.eventname, l.NAME) AS eventname,
+        h.HealthSample AS TestCode, h.HSFullName AS TestName, s.`Values` AS Result, h.unit, s.RequestDate,
+        lr.rate AS Price
+    FROM PatientHealthSample s JOIN HealthSampleMasterData h ON h.pkey = s.fkHealthSample
+        JOIN UserEvent u ON u.UserId = s.Pid JOIN UserRegistration r ON r.pid = s.Pid
+        LEFT JOIN Event e ON CAST(e.pkey AS CHAR) = u.EventId LEFT JOIN Lab l ON l.LABID = u.EventId
+        LEFT JOIN LabRate lr ON lr.LabID = u.EventId AND lr.testid = h.HealthSample
+    WHERE (Useridpkey IS NULL OR u.EventId IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', r.UserName, u.PCODE, h.HealthSample, h.HSFullName) LIKE CONCAT('%', Search, '%'))
+        AND (Eventid IS NULL OR u.EventId = Eventid) AND (LabId IS NULL OR u.EventId = LabId)
+        AND (`from` IS NULL OR s.RequestDate >= `from`) AND (`to` IS NULL OR s.RequestDate < `to` + INTERVAL 1 DAY)
+        AND (Pid IS NULL OR s.Pid = Pid)
+    ORDER BY s.RequestDate, s.pkey, u.pkey LIMIT skip, n;
+    SELECT COUNT(*) FROM PatientHealthSample s JOIN HealthSampleMasterData h ON h.pkey = s.fkHealthSample
+        JOIN UserEvent u ON u.UserId = s.Pid JOIN UserRegistration r ON r.pid = s.Pid
+    WHERE (Useridpkey IS NULL OR u.EventId IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', r.UserName, u.PCODE, h.HealthSample, h.HSFullName) LIKE CONCAT('%', Search, '%'))
+        AND (Eventid IS NULL OR u.EventId = Eventid) AND (LabId IS NULL OR u.EventId = LabId)
+        AND (`from` IS NULL OR s.RequestDate >= `from`) AND (`to` IS NULL OR s.RequestDate < `to` + INTERVAL 1 DAY)
+        AND (Pid IS NULL OR s.Pid = Pid);
+END//
+
+-- A patient's tests at a lab.
+CREATE PROCEDURE sp_getPatientInfo_byTest(IN Pid VARCHAR(50), IN LabId VARCHAR(50))
+BEGIN
+    CALL spTestDetails(NULL, NULL, NULL, LabId, NULL, NULL, Pid, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getTestDetail()
+BEGIN
+    CALL spTestDetails(NULL, NULL, NULL, NULL, NULL, NULL, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getTestDetail_Lab(IN Page BIGINT, IN RecsPerPage BIGINT, IN Search VARCHAR(200), IN Eventid VARCHAR(50),
+    IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spTestDetails(NULL, Search, Eventid, LabId, `from`, `to`, NULL, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+CREATE PROCEDURE sp_getTestDetailByClientId(IN Useridpkey VARCHAR(100), IN Page BIGINT, IN RecsPerPage BIGINT,
+    IN Search VARCHAR(200), IN Eventid VARCHAR(50), IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spTestDetails(Useridpkey, Search, Eventid, LabId, `from`, `to`, NULL, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+CREATE PROCEDURE sp_getTestDetail_byDate(IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spTestDetails(NULL, NULL, NULL, NULL, `from`, `to`, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getLabTestDetail_byDate(IN `from` DATETIME, IN `to` DATETIME, IN lab VARCHAR(50))
+BEGIN
+    CALL spTestDetails(NULL, NULL, NULL, lab, `from`, `to`, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getTestDetail_byEvent(IN EventId VARCHAR(50))
+BEGIN
+    CALL spTestDetails(NULL, NULL, EventId, NULL, NULL, NULL, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getTestDetail_byLabId(IN LabId VARCHAR(50))
+BEGIN
+    CALL spTestDetails(NULL, NULL, NULL, LabId, NULL, NULL, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE get_EventTestDetails_Bydate(IN `from` DATETIME, IN `to` DATETIME, IN EventId VARCHAR(50))
+BEGIN
+    CALL spTestDetails(NULL, NULL, EventId, NULL, `from`, `to`, NULL, 0, NULL);
+END//
+
+CREATE PROCEDURE sp_getLabsAssignedToClient(IN Useridpkey VARCHAR(100))
+BEGIN
+    SELECT l.LABID, l.NAME FROM tblLabsAssignToUsers a JOIN Lab l ON l.LABID = a.LabIdPkey
+    WHERE a.UserIdPkey = Useridpkey ORDER BY l.NAME, l.LABID;
+END//
+
+-- The events of the operators of the labs assigned to the user.
+CREATE PROCEDURE sp_getEventsByLabsAssignedToClient(IN Useridpkey VARCHAR(100))
+BEGIN
+    SELECT DISTINCT CAST(e.pkey AS CHAR) AS pkey, e.eventname, e.FromDate, e.ToDate
+    FROM tblLabsAssignToUsers a JOIN RelUserLab o ON o.labid = a.LabIdPkey
+        JOIN RelUserEvent re ON re.operatorID = o.operatorID JOIN Event e ON CAST(e.pkey AS CHAR) = re.eventID
+    WHERE a.UserIdPkey = Useridpkey ORDER BY e.eventname;
+END//
+
+CREATE PROCEDURE sp_getevent()
+BEGIN
+    SELECT CAST(e.pkey AS CHAR) AS pkey, e.eventname FROM Event e ORDER BY e.eventname;
+END//
+
+CREATE PROCEDURE sp_getLab()
+BEGIN
+    SELECT l.LABID, l.NAME FROM Lab l ORDER BY l.NAME, l.LABID;
+END//
+
+-- A lab with its revenue entries of one revenue type.
+CREATE PROCEDURE spGetLabByLabIDandRevenueType(IN revenue_type VARCHAR(50), IN LabID VARCHAR(50))
+BEGIN
+    SELECT l.LABID, l.NAME, r.revenue_type, r.testid, r.rate, r.ActualPrice, r.revenue, r.CreatedDate
+    FROM Lab l JOIN LabRevenue r ON r.LabID = l.LABID
+    WHERE l.LABID = LabID AND r.revenue_type = revenue_type ORDER BY r.pkey;
+END//
+
+-- Panels with their tests.
+CREATE PROCEDURE sp_getpaneldetail()
+BEGIN
+    SELECT p.PanelId, p.PanelName, p.Price, t.testid, h.HSFullName AS TestName
+    FROM Panel p LEFT JOIN PanelTest t ON t.PanelId = p.PanelId LEFT JOIN HealthSampleMasterData h ON h.HealthSample = t.testid
+    ORDER BY p.PanelId, t.testid;
+END//
+
+-- Panels sold between two dates: how often and for how much.
+CREATE PROCEDURE sp_getpaneldetail_Bydate(IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    SELECT p.PanelId, p.PanelName, COUNT(*) AS Sold, SUM(c.Amount) AS Amount
+    FROM Collection c JOIN Panel p ON p.PanelId = c.PanelId
+    WHERE c.PayDate >= `from` AND c.PayDate < `to` + INTERVAL 1 DAY
+    GROUP BY p.PanelId, p.PanelName ORDER BY p.PanelId;
+END//
+
+CREATE PROCEDURE spget_panelId()
+BEGIN
+    SELECT p.PanelId, p.PanelName FROM Panel p ORDER BY p.PanelId;
+END//
+
+-- Consultants (Useridpkey: of the labs assigned to that user) matching Search, one page, then the count.
+CREATE PROCEDURE spConsultants(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200), IN skip BIGINT, IN take BIGINT)
+BEGIN
+    SELECT c.RefId, c.Name, c.Phone, c.LabID, l.NAME AS LabName, c.Commission
+    FROM Consultant c LEFT JOIN Lab l ON l.LABID = c.LabID
+    WHERE (Useridpkey IS NULL OR c.LabID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', c.RefId, c.Name, c.Phone) LIKE CONCAT('%', Search, '%'))
+    ORDER BY c.Name, c.RefId LIMIT skip, take;
+    SELECT COUNT(*) FROM Consultant c
+    WHERE (Useridpkey IS NULL OR c.LabID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', c.RefId, c.Name, c.Phone) LIKE CONCAT('%', Search, '%'));
+END//
+
+CREATE PROCEDURE spGet_consultantdetails(IN Page BIGINT, IN RecsPerPage BIGINT, IN Search VARCHAR(200))
+BEGIN
+    CALL spConsultants(NULL, Search, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+CREATE PROCEDURE spGet_consultantdetailsByClientID(IN Useridpkey VARCHAR(100), IN Page BIGINT, IN RecsPerPage BIGINT,
+    IN Search VARCHAR(200))
+BEGIN
+    CALL spConsultants(Useridpkey, Search, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+CREATE PROCEDURE spGet_Consultant()
+BEGIN
+    SELECT c.RefId, c.Name FROM Consultant c ORDER BY c.Name, c.RefId;
+END//
+
+-- Collections with patient, consultant and panel, filtered by whichever argument is not NULL.
+CREATE PROCEDURE spCollections(IN RefId VARCHAR(50), IN PayMode VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME,
+    IN LabId VARCHAR(50), IN PanelId VARCHAR(50), IN EventId VARCHAR(50))
+BEGIN
+    SELECT c.pkey, c.Pid, r.UserName AS Name, c.LabID, c.RefId, k.Name AS Consultant, c.PanelId, p.PanelName,
+        c.PayMode, c.Amount, c.PayDate
+    FROM Collection c LEFT JOIN UserRegistration r ON r.pid = c.Pid LEFT JOIN Consultant k ON k.RefId = c.RefId
+        LEFT JOIN Panel p ON p.PanelId = c.PanelId
+    WHERE (RefId IS NULL OR c.RefId = RefId) AND (PayMode IS NULL OR c.PayMode = PayMode)
+        AND (`from` IS NULL OR c.PayDate >= `from`) AND (`to` IS NULL OR c.PayDate < `to` + INTERVAL 1 DAY)
+        AND (LabId IS NULL OR c.LabID = LabId) AND (PanelId IS NULL OR c.PanelId = PanelId)
+        AND (EventId IS NULL OR c.Pid IN (SELECT u.UserId FROM UserEvent u WHERE u.EventId = EventId))
+    ORDER BY c.PayDate, c.pkey;
+END//
+
+CREATE PROCEDURE spGet_Paymentdetails()
+BEGIN
+    CALL spCollections(NULL, NULL, NULL, NULL, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE spGet_Paymentdetails_ByConsultant(IN RefId VARCHAR(50))
+BEGIN
+    CALL spCollections(RefId, NULL, NULL, NULL, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE spGet_Paymentdetails_ByPaymode(IN PayMode VARCHAR(50))
+BEGIN
+    CALL spCollections(NULL, PayMode, NULL, NULL, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE spGet_Paymentdetails_ByConsultant_ByPaymode(IN RefId VARCHAR(50), IN PayMode VARCHAR(50))
+BEGIN
+    CALL spCollections(RefId, PayMode, NULL, NULL, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE spGet_Paymentdetails_ByDATE(IN RefId VARCHAR(50), IN PayMode VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spCollections(RefId, PayMode, `from`, `to`, NULL, NULL, NULL);
+END//
+
+CREATE PROCEDURE sp_getPayment(IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spCollections(NULL, NULL, `from`, `to`, NULL, NULL, NULL);
+END//
+
+-- Lab revenue per lab (Useridpkey: the labs assigned to that user) within the filters, one page,
+-- then the number of labs.
+CREATE PROCEDURE spLabRevenue(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200), IN Eventid VARCHAR(50), IN LabId VARCHAR(50),
+    IN `from` DATETIME, IN `to` DATETIME, IN skip BIGINT, IN take BIGINT)
+BEGIN
+    SELECT l.LABID, l.NAME, SUM(r.ActualPrice) AS ActualPrice, SUM(r.revenue) AS Revenue
+    FROM LabRevenue r JOIN Lab l ON l.LABID = r.LabID
+    WHERE (Useridpkey IS NULL OR l.LABID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', l.LABID, l.NAME) LIKE CONCAT('%', Search, '%'))
+        AND (LabId IS NULL OR l.LABID = LabId) AND (Eventid IS NULL OR l.LABID IN
+            (SELECT c.LabID FROM Collection c JOIN UserEvent u ON u.UserId = c.Pid WHERE u.EventId = Eventid))
+        AND (`from` IS NULL OR r.CreatedDate >= `from`) AND (`to` IS NULL OR r.CreatedDate < `to` + INTERVAL 1 DAY)
+    GROUP BY l.LABID, l.NAME ORDER BY l.NAME, l.LABID LIMIT skip, take;
+    SELECT COUNT(DISTINCT l.LABID) FROM LabRevenue r JOIN Lab l ON l.LABID = r.LabID
+    WHERE (Useridpkey IS NULL OR l.LABID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
+        AND (Search IS NULL OR CONCAT_WS(' ', l.LABID, l.NAME) LIKE CONCAT('%', Search, '%'))
+        AND (LabId IS NULL OR l.LABID = LabId) AND (Eventid IS NULL OR l.LABID IN
+            (SELECT c.LabID FROM Collection c JOIN UserEvent u ON u.UserId = c.Pid WHERE u.EventId = Eventid))
+        AND (`from` IS NULL OR r.CreatedDate >= `from`) AND (`to` IS NULL OR r.CreatedDate < `to` + INTERVAL 1 DAY);
+END//
+
+-- Revenue is lab revenue per lab; an event filter keeps the labs that its patients' collections went to.
+CREATE PROCEDURE getRevenueForAllLabs(IN Page BIGINT, IN RecsPerPage BIGINT, IN Search VARCHAR(200), IN Eventid VARCHAR(50),
+    IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spLabRevenue(NULL, Search, Eventid, LabId, `from`, `to`, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+CREATE PROCEDURE getRevenueByClientLabs(IN Useridpkey VARCHAR(100), IN Page BIGINT, IN RecsPerPage BIGINT,
+    IN Search VARCHAR(200), IN Eventid VARCHAR(50), IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME)
+BEGIN
+    CALL spLabRevenue(Useridpkey, Search, Eventid, LabId, `from`, `to`, (Page - 1) * RecsPerPage, RecsPerPage);
+END//
+
+-- A lab's revenue entries (within the dates, when given).
+CREATE PROCEDURE spLabRevenueEntries(IN LabId VARCHAR(50), IN datefrom DATETIME, IN dateto DATETIME)
+BEGIN
+    SELECT r.LabID, l.NAME, r.revenue_type, r.testid, r.rate, r.ActualPrice, r.revenue, r.CreatedDate
+    FROM LabRevenue r LEFT JOIN Lab l ON l.LABID = r.LabID
+    WHERE (LabId IS NULL OR r.LabID = LabId)
+        AND (datefrom IS NULL OR r.CreatedDate >= datefrom) AND (dateto IS NULL OR r.CreatedDate < dateto + INTERVAL 1 DAY)
+    ORDER BY r.CreatedDate, r.pkey;
+END//
+
+CREATE PROCEDURE getRevenueForLabByLabId(IN LabId VARCHAR(50))
+BEGIN
+    CALL spLabRevenueEntries(LabId, NULL, NULL);
+END//
+
+CREATE PROCEDURE getRevenueForLabByLabIdAndDate(IN labId VARCHAR(50), IN datefrom DATETIME, IN dateto DATETIME)
+BEGIN
+    CALL spLabRevenueEntries(labId, datefrom, dateto);
+END//
+
+CREATE PROCEDURE sp_getRevenue_ByDate(IN datefrom DATETIME, IN dateto DATETIME)
+BEGIN
+    CALL spLabRevenue(NULL, NULL, NULL, NULL, datefrom, dateto, 0, 1000000000);
+END//
+
+-- Lab revenue per lab in a month of a year (numbers).
+CREATE PROCEDURE spgetRevenueByMonth(IN month VARCHAR(2), IN year VARCHAR(4))
+BEGIN
+    SELECT l.LABID, l.NAME, SUM(r.ActualPrice) AS ActualPrice, SUM(r.revenue) AS Revenue
+    FROM LabRevenue r JOIN Lab l ON l.LABID = r.LabID
+    WHERE MONTH(r.CreatedDate) = month AND YEAR(r.CreatedDate) = year
+    GROUP BY l.LABID, l.NAME ORDER BY l.NAME, l.LABID;
+END//
+
+-- A lab's revenue per revenue type, as the update form shows it.
+CREATE PROCEDURE sp_SelectUpdateRevenue(IN labid VARCHAR(50))
+BEGIN
+    SELECT r.LabID, r.revenue_type, MAX(r.revenue) AS revenue, MAX(r.CreatedDate) AS last_update
+    FROM LabRevenue r WHERE r.LabID = labid GROUP BY r.LabID, r.revenue_type ORDER BY r.revenue_type;
+END//
+
+-- Revenue of every lab per revenue type.
+CREATE PROCEDURE sp_GetRevnueDetailByLab()
+BEGIN
+    SELECT r.LabID, l.NAME, r.revenue_type, SUM(r.ActualPrice) AS ActualPrice, SUM(r.revenue) AS Revenue
+    FROM LabRevenue r LEFT JOIN Lab l ON l.LABID = r.LabID
+    GROUP BY r.LabID, l.NAME, r.revenue_type ORDER BY r.LabID, r.revenue_type;
+END//
+
+-- Each consultant's commission on the collections they referred.
+CREATE PROCEDURE sp_getcommession()
+BEGIN
+    SELECT k.RefId, k.Name, SUM(c.Amount) AS Amount, k.Commission, ROUND(SUM(c.Amount) * k.Commission / 100, 2) AS CommissionAmount
+    FROM Collection c JOIN Consultant k ON k.RefId = c.RefId
+    GROUP BY k.RefId, k.Name, k.Commission ORDER BY k.Name, k.RefId;
+END//
+
+CREATE PROCEDURE sp_getRevenuebypanel()
+BEGIN
+    SELECT p.PanelId, p.PanelName, COUNT(*) AS Sold, SUM(c.Amount) AS Amount
+    FROM Collection c JOIN Panel p ON p.PanelId = c.PanelId GROUP BY p.PanelId, p.PanelName ORDER BY p.PanelId;
+END//
+
+CREATE PROCEDURE sp_getRevenuebypanel_panelId(IN panelId VARCHAR(50))
+BEGIN
+    CALL spCollections(NULL, NULL, NULL, NULL, NULL, panelId, NULL);
+END//
+
+CREATE PROCEDURE sp_getRevenuebyEvent(IN EventId VARCHAR(50))
+BEGIN
+    CALL spCollections(NULL, NULL, NULL, NULL, NULL, NULL, EventId);
+END//
+
+CREATE PROCEDURE get_EventRevenueByDate(IN EventId VARCHAR(50), IN datefrom DATETIME, IN dateto DATETIME)
+BEGIN
+    CALL spCollections(NULL, NULL, datefrom, dateto, NULL, NULL, EventId);
+END//

@@ -106,6 +106,9 @@ namespace dorreVex.DB.Tests
             Assert.Equal("13", byLab.Rows[0]["Result"]);
             Assert.Equal("Haemoglobin", byLab.Rows[0]["TestName"]);
             Assert.Equal(new[] { atLab }, Column(account.get_getTestDetailByClientId(ref total, null, 1, 10, null, null, null, null, user), "pid"));
+            UserHealthReportDB.InsertOrUpdateHealthReportData(new UserHealthReport { pid = atLab, HealthSample = Db.Scalar("SELECT pkey FROM HealthSampleMasterData WHERE HealthSample = @p0", sample).ToString(), Values = "14", RequestDate = Day });
+            Assert.Equal("14", account.get_getTestDetailByClientId(ref total, null, 2, 1, null, null, null, null, user).Rows.Cast<DataRow>().Single()["Result"]);
+            Assert.Equal(2, total);
             Assert.Empty(account.get_getTestDetailByClientId(ref total, "no such test", 1, 10, null, null, null, null, user).Rows);
 
             account._EventId = eventKey;
@@ -117,7 +120,7 @@ namespace dorreVex.DB.Tests
             Assert.Empty(account.get_LabTestDetails_Bydate().Rows);
             Assert.Equal(new[] { atEvent }, Column(account.get_EventTestDetails_Bydate(), "pid"));
             Assert.Equal(new[] { atEvent }, Column(account.get_TestDetail_byEventId(), "pid"));
-            Assert.Equal(new[] { atLab }, Column(account.get_TestDetail_byLabId(), "pid"));
+            Assert.Equal(new[] { "13", "14" }, Column(account.get_TestDetail_byLabId(), "Result"));
         }
 
         [Fact]
@@ -211,6 +214,9 @@ namespace dorreVex.DB.Tests
             Assert.Equal(45m, labs.Rows[0]["Revenue"]);
             Assert.Equal(new[] { lab }, Column(account.get_Revenue_data_byLab(ref total, null, 1, 10, eventKey, null, null, null).Tables[0], "LABID"));
             Assert.Equal(new[] { lab }, Column(account.get_RevenueByClientLabs(ref total, null, 1, 10, null, null, null, null, user).Tables[0], "LABID"));
+            tblLabsAssignToUsersDB.AssignLabsToUser(new List<string> { lab, otherLab }, user);
+            Assert.Single(account.get_RevenueByClientLabs(ref total, null, 2, 1, null, null, null, null, user).Tables[0].Rows);
+            Assert.Equal(2, total);
             Assert.Equal(2, account.get_Revenue_data_byLab_ByLabId().Rows.Count);
             Assert.Equal(new[] { "Commission" }, Column(account.get_LabRevenueByDate(), "revenue_type"));
             Assert.Equal(new[] { "Share" }, Column(account.get_LabByLabID("Share", lab), "revenue_type"));

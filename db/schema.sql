@@ -180,13 +180,12 @@ END//
 CREATE PROCEDURE GetAllUserInfoWithRole(IN Page BIGINT, IN RecsPerPage BIGINT, IN Search VARCHAR(200))
 BEGIN
     DECLARE skip BIGINT DEFAULT (Page - 1) * RecsPerPage;
-    SELECT p.Pkey, p.UserName, p.EmailAddress, p.Phone, p.Image, p.Signature, p.isupdated,
+    SELECT SQL_CALC_FOUND_ROWS p.Pkey, p.UserName, p.EmailAddress, p.Phone, p.Image, p.Signature, p.isupdated,
         p.lastTransectionID, p.qualification, p.RoleName, p.IsDeleted
     FROM UserProfile p
     WHERE Search IS NULL OR CONCAT_WS(' ', p.Pkey, p.UserName, p.EmailAddress, p.Phone) LIKE CONCAT('%', Search, '%')
     ORDER BY p.Pkey LIMIT skip, RecsPerPage;
-    SELECT COUNT(*) FROM UserProfile p
-    WHERE Search IS NULL OR CONCAT_WS(' ', p.Pkey, p.UserName, p.EmailAddress, p.Phone) LIKE CONCAT('%', Search, '%');
+    SELECT FOUND_ROWS();
 END//
 
 CREATE PROCEDURE GetAllUserInfoWithRoleByUserId(IN Pkey VARCHAR(100))
@@ -1238,7 +1237,7 @@ CREATE PROCEDURE spPatientInfo(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200
     IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME, IN Pid VARCHAR(50), IN skip BIGINT, IN take BIGINT)
 BEGIN
     DECLARE n BIGINT DEFAULT COALESCE(take, 1000000000);
-    SELECT r.pid, u.PCODE, u.LABNO, r.UserName AS Name, r.phone, r.Email, r.Sex, r.Age, r.Address, u.EventId,
+    SELECT SQL_CALC_FOUND_ROWS r.pid, u.PCODE, u.LABNO, r.UserName AS Name, r.phone, r.Email, r.Sex, r.Age, r.Address, u.EventId,
         COALESCE(e.eventname, l.NAME) AS eventname, u.TDATE
     FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
         LEFT JOIN Event e ON CAST(e.pkey AS CHAR) = u.EventId LEFT JOIN Lab l ON l.LABID = u.EventId
@@ -1248,12 +1247,7 @@ BEGIN
         AND (`from` IS NULL OR u.TDATE >= `from`) AND (`to` IS NULL OR u.TDATE < `to` + INTERVAL 1 DAY)
         AND (Pid IS NULL OR r.pid = Pid)
     ORDER BY u.pkey LIMIT skip, n;
-    SELECT COUNT(*) FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
-    WHERE (Useridpkey IS NULL OR u.EventId IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
-        AND (Search IS NULL OR CONCAT_WS(' ', r.UserName, r.phone, u.PCODE) LIKE CONCAT('%', Search, '%'))
-        AND (Eventid IS NULL OR u.EventId = Eventid) AND (LabId IS NULL OR u.EventId = LabId)
-        AND (`from` IS NULL OR u.TDATE >= `from`) AND (`to` IS NULL OR u.TDATE < `to` + INTERVAL 1 DAY)
-        AND (Pid IS NULL OR r.pid = Pid);
+    SELECT FOUND_ROWS();
 END//
 
 CREATE PROCEDURE sp_getPatientInfo(IN Page BIGINT, IN RecsPerPage BIGINT, IN Search VARCHAR(200), IN Eventid VARCHAR(50),
@@ -1307,7 +1301,7 @@ CREATE PROCEDURE spTestDetails(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200
     IN LabId VARCHAR(50), IN `from` DATETIME, IN `to` DATETIME, IN Pid VARCHAR(50), IN skip BIGINT, IN take BIGINT)
 BEGIN
     DECLARE n BIGINT DEFAULT COALESCE(take, 1000000000);
-    SELECT r.pid, u.PCODE, r.UserName AS Name, u.EventId, COALESCE(e.eventname, l.NAME) AS eventname,
+    SELECT SQL_CALC_FOUND_ROWS r.pid, u.PCODE, r.UserName AS Name, u.EventId, COALESCE(e.eventname, l.NAME) AS eventname,
         h.HealthSample AS TestCode, h.HSFullName AS TestName, s.`Values` AS Result, h.unit, s.RequestDate,
         lr.rate AS Price
     FROM PatientHealthSample s JOIN HealthSampleMasterData h ON h.pkey = s.fkHealthSample
@@ -1320,13 +1314,7 @@ BEGIN
         AND (`from` IS NULL OR s.RequestDate >= `from`) AND (`to` IS NULL OR s.RequestDate < `to` + INTERVAL 1 DAY)
         AND (Pid IS NULL OR s.Pid = Pid)
     ORDER BY s.RequestDate, s.pkey, u.pkey LIMIT skip, n;
-    SELECT COUNT(*) FROM PatientHealthSample s JOIN HealthSampleMasterData h ON h.pkey = s.fkHealthSample
-        JOIN UserEvent u ON u.UserId = s.Pid JOIN UserRegistration r ON r.pid = s.Pid
-    WHERE (Useridpkey IS NULL OR u.EventId IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
-        AND (Search IS NULL OR CONCAT_WS(' ', r.UserName, u.PCODE, h.HealthSample, h.HSFullName) LIKE CONCAT('%', Search, '%'))
-        AND (Eventid IS NULL OR u.EventId = Eventid) AND (LabId IS NULL OR u.EventId = LabId)
-        AND (`from` IS NULL OR s.RequestDate >= `from`) AND (`to` IS NULL OR s.RequestDate < `to` + INTERVAL 1 DAY)
-        AND (Pid IS NULL OR s.Pid = Pid);
+    SELECT FOUND_ROWS();
 END//
 
 -- A patient's tests at a lab.
@@ -1435,14 +1423,12 @@ END//
 -- Consultants (Useridpkey: of the labs assigned to that user) matching Search, one page, then the count.
 CREATE PROCEDURE spConsultants(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200), IN skip BIGINT, IN take BIGINT)
 BEGIN
-    SELECT c.RefId, c.Name, c.Phone, c.LabID, l.NAME AS LabName, c.Commission
+    SELECT SQL_CALC_FOUND_ROWS c.RefId, c.Name, c.Phone, c.LabID, l.NAME AS LabName, c.Commission
     FROM Consultant c LEFT JOIN Lab l ON l.LABID = c.LabID
     WHERE (Useridpkey IS NULL OR c.LabID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
         AND (Search IS NULL OR CONCAT_WS(' ', c.RefId, c.Name, c.Phone) LIKE CONCAT('%', Search, '%'))
     ORDER BY c.Name, c.RefId LIMIT skip, take;
-    SELECT COUNT(*) FROM Consultant c
-    WHERE (Useridpkey IS NULL OR c.LabID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
-        AND (Search IS NULL OR CONCAT_WS(' ', c.RefId, c.Name, c.Phone) LIKE CONCAT('%', Search, '%'));
+    SELECT FOUND_ROWS();
 END//
 
 CREATE PROCEDURE spGet_consultantdetails(IN Page BIGINT, IN RecsPerPage BIGINT, IN Search VARCHAR(200))
@@ -1511,7 +1497,7 @@ END//
 CREATE PROCEDURE spLabRevenue(IN Useridpkey VARCHAR(100), IN Search VARCHAR(200), IN Eventid VARCHAR(50), IN LabId VARCHAR(50),
     IN `from` DATETIME, IN `to` DATETIME, IN skip BIGINT, IN take BIGINT)
 BEGIN
-    SELECT l.LABID, l.NAME, SUM(r.ActualPrice) AS ActualPrice, SUM(r.revenue) AS Revenue
+    SELECT SQL_CALC_FOUND_ROWS l.LABID, l.NAME, SUM(r.ActualPrice) AS ActualPrice, SUM(r.revenue) AS Revenue
     FROM LabRevenue r JOIN Lab l ON l.LABID = r.LabID
     WHERE (Useridpkey IS NULL OR l.LABID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
         AND (Search IS NULL OR CONCAT_WS(' ', l.LABID, l.NAME) LIKE CONCAT('%', Search, '%'))
@@ -1519,12 +1505,7 @@ BEGIN
             (SELECT c.LabID FROM Collection c JOIN UserEvent u ON u.UserId = c.Pid WHERE u.EventId = Eventid))
         AND (`from` IS NULL OR r.CreatedDate >= `from`) AND (`to` IS NULL OR r.CreatedDate < `to` + INTERVAL 1 DAY)
     GROUP BY l.LABID, l.NAME ORDER BY l.NAME, l.LABID LIMIT skip, take;
-    SELECT COUNT(DISTINCT l.LABID) FROM LabRevenue r JOIN Lab l ON l.LABID = r.LabID
-    WHERE (Useridpkey IS NULL OR l.LABID IN (SELECT a.LabIdPkey FROM tblLabsAssignToUsers a WHERE a.UserIdPkey = Useridpkey))
-        AND (Search IS NULL OR CONCAT_WS(' ', l.LABID, l.NAME) LIKE CONCAT('%', Search, '%'))
-        AND (LabId IS NULL OR l.LABID = LabId) AND (Eventid IS NULL OR l.LABID IN
-            (SELECT c.LabID FROM Collection c JOIN UserEvent u ON u.UserId = c.Pid WHERE u.EventId = Eventid))
-        AND (`from` IS NULL OR r.CreatedDate >= `from`) AND (`to` IS NULL OR r.CreatedDate < `to` + INTERVAL 1 DAY);
+    SELECT FOUND_ROWS();
 END//
 
 -- Revenue is lab revenue per lab; an event filter keeps the labs that its patients' collections went to.

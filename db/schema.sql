@@ -154,9 +154,11 @@ BEGIN
         Phone = VALUES(Phone), Image = VALUES(Image);
 END//
 
+-- Removes what registering made: the profile and its sign-in account.
 CREATE PROCEDURE DeleteRegisterUser(IN Pkey VARCHAR(100))
 BEGIN
     DELETE FROM UserProfile WHERE UserProfile.Pkey = Pkey;
+    DELETE FROM aspnet_Membership WHERE aspnet_Membership.UserName = Pkey;
 END//
 
 -- One user's profile with the comment and approval of its sign-in account.
@@ -540,7 +542,7 @@ BEGIN
 END//
 
 -- The tests a device ran on the day of TestDate, or in its month when Type is 'Month'.
-CREATE PROCEDURE GetTestList(IN DeviceID VARCHAR(50), IN TestDate VARCHAR(30), IN Type VARCHAR(20))
+CREATE PROCEDURE GetTestList(IN DeviceID VARCHAR(50), IN TestDate DATETIME, IN Type VARCHAR(20))
 BEGIN
     SELECT t.label, COUNT(*) AS TestCount, MAX(t.testdate) AS testdate FROM DeviceTestResult t
     WHERE t.DeviceID = DeviceID AND IF(Type = 'Month', DATE_FORMAT(t.testdate, '%Y-%m') = DATE_FORMAT(TestDate, '%Y-%m'),
@@ -549,7 +551,7 @@ BEGIN
 END//
 
 -- The QC readings of one QC type (Type) on the day of TestDate.
-CREATE PROCEDURE GetQCList(IN DeviceID VARCHAR(50), IN TestDate VARCHAR(30), IN Type VARCHAR(50))
+CREATE PROCEDURE GetQCList(IN DeviceID VARCHAR(50), IN TestDate DATETIME, IN Type VARCHAR(50))
 BEGIN
     SELECT q.DeviceID, q.QcType, q.EmailDate, q.L1, q.L2, q.C1, q.C2, q.C3 FROM DeviceQcData q
     WHERE q.DeviceID = DeviceID AND (Type IS NULL OR q.QcType = Type) AND DATE(q.EmailDate) = DATE(TestDate)
@@ -619,7 +621,7 @@ BEGIN
 END//
 
 -- Test results within the filters; Last10Days = '1' keeps the last ten days.
-CREATE PROCEDURE spReportGetAllTestResult(IN DeviceId VARCHAR(50), IN DateFrom VARCHAR(30), IN DateTo VARCHAR(30),
+CREATE PROCEDURE spReportGetAllTestResult(IN DeviceId VARCHAR(50), IN DateFrom DATETIME, IN DateTo DATETIME,
     IN Last10Days VARCHAR(10))
 BEGIN
     SELECT t.DeviceID, t.sample, t.label, t.value, t.testdate FROM DeviceTestResult t
@@ -680,7 +682,7 @@ BEGIN
 END//
 
 -- Tests per sample of a device on a date.
-CREATE PROCEDURE getTestCountByDate(IN date VARCHAR(30), IN DeviceId VARCHAR(50))
+CREATE PROCEDURE getTestCountByDate(IN date DATETIME, IN DeviceId VARCHAR(50))
 BEGIN
     SELECT e.sample, SUM(e.testCount) AS TestCount FROM EmailSample e
     WHERE e.DeviceID = DeviceId AND DATE(e.date) = DATE(date) GROUP BY e.sample ORDER BY e.sample;
@@ -708,7 +710,7 @@ BEGIN
 END//
 
 -- A device's tests day by day from fromDate to toDate.
-CREATE PROCEDURE CompareResultsByDate(IN DeviceID VARCHAR(50), IN toDate VARCHAR(30), IN fromDate VARCHAR(30))
+CREATE PROCEDURE CompareResultsByDate(IN DeviceID VARCHAR(50), IN toDate DATETIME, IN fromDate DATETIME)
 BEGIN
     SELECT DATE(e.date) AS testdate, SUM(e.testCount) AS TestCount FROM EmailSample e
     WHERE e.DeviceID = DeviceID AND DATE(e.date) BETWEEN DATE(fromDate) AND DATE(toDate)
@@ -1026,7 +1028,7 @@ BEGIN
 END//
 
 -- Patients registered at a lab between two dates.
-CREATE PROCEDURE sp_selectUserByDate(IN `from` VARCHAR(30), IN `to` VARCHAR(30), IN Labid VARCHAR(50))
+CREATE PROCEDURE sp_selectUserByDate(IN `from` DATETIME, IN `to` DATETIME, IN Labid VARCHAR(50))
 BEGIN
     SELECT u.UserId, u.PCODE, u.LABNO, u.TDATE, r.UserName AS Name, r.phone AS MOBILE
     FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
@@ -1034,7 +1036,7 @@ BEGIN
 END//
 
 -- Patients registered at an event between two dates.
-CREATE PROCEDURE sp_selectEventUserByDate(IN `from` VARCHAR(30), IN `to` VARCHAR(30), IN EventId VARCHAR(50))
+CREATE PROCEDURE sp_selectEventUserByDate(IN `from` DATETIME, IN `to` DATETIME, IN EventId VARCHAR(50))
 BEGIN
     SELECT u.UserId, u.PCODE, u.LABNO, u.TDATE, r.UserName AS Name, r.phone AS MOBILE
     FROM UserEvent u JOIN UserRegistration r ON r.pid = u.UserId
@@ -1180,7 +1182,7 @@ END//
 
 CREATE PROCEDURE spInsertOrUpdateLogos(IN pkey VARCHAR(50), IN Logo LONGTEXT, IN RequestDate DATETIME)
 BEGIN
-    INSERT INTO OperatorLogo (pkey, Logo, RequestDate) VALUES (COALESCE(pkey, UUID()), Logo, RequestDate)
+    INSERT INTO OperatorLogo (pkey, Logo, RequestDate) VALUES (COALESCE(pkey, CAST(UUID() AS CHAR)), Logo, RequestDate)
     ON DUPLICATE KEY UPDATE Logo = VALUES(Logo), RequestDate = VALUES(RequestDate);
 END//
 

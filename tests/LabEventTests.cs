@@ -217,6 +217,7 @@ namespace dorreVex.DB.Tests
             Assert.Equal(atLab, RelUserEventDB.GetAlluserbyDate(today, today, lab).Rows.Cast<DataRow>().Single()["UserId"]);
             Assert.Equal(atEvent, RelUserEventDB.GetAllEventuserbyDate(today, today, ev).Rows.Cast<DataRow>().Single()["UserId"]);
             Assert.Equal(0, RelUserEventDB.GetAllEventuserbyDate("2020-01-01", "2020-01-02", ev).Rows.Count);
+            Assert.Throws<System.Data.SqlClient.SqlException>(() => RelUserEventDB.GetAlluserbyDate("not a date", today, lab));
         }
 
         [Fact]
@@ -236,11 +237,12 @@ namespace dorreVex.DB.Tests
         public void OperatorLogoReplacedAndRead()
         {
             Assert.True(OperatorLogoDB.InsertOperatorLogo(new OperatorLogo { Logo = "old-logo", RequestDate = Day }));
-            Assert.True(OperatorLogoDB.InsertOperatorLogo(new OperatorLogo { Logo = "new-logo", RequestDate = Day.AddDays(1) }));
+            Assert.True(OperatorLogoDB.InsertOperatorLogo(new OperatorLogo { pkey = "logo1", Logo = "new-logo", RequestDate = Day.AddDays(1) }));
 
             var logo = OperatorLogoDB.GetOperatorLogo();
             Assert.Equal("new-logo", logo.Logo);
             Assert.Equal(Day.AddDays(1), logo.RequestDate);
+            Assert.Equal("logo1", logo.pkey);
             Assert.Equal(1L, Db.Scalar("SELECT COUNT(*) FROM OperatorLogo WHERE @p0 = 1", 1));
         }
 

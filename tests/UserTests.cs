@@ -90,6 +90,7 @@ namespace dorreVex.DB.Tests
 
             Assert.True(UserProfileDB.DeleteRegisterUser(removed.pkey));
             Assert.Null(UserProfileDB.GetUserInfoByUserId(removed.pkey));
+            Assert.True(UserProfileDB.InsertOrUpdateUserProfile(removed));
         }
 
         [Fact]

@@ -1,8 +1,6 @@
 // Stand-in for SQL Server: runs each call on MariaDB and writes what it returns as TDS tokens.
-// A stored procedure runs as CALL of the MariaDB procedure of the same name (a schema prefix
-// dropped), its parameters matched by name; one the call leaves out gets NULL. sp_executesql runs
-// its text as a parameterised query.
-using System.Collections.Concurrent;
+// A stored procedure runs as CALL of the MariaDB procedure of the same name, its parameters matched
+// by name; one the call leaves out gets NULL. sp_executesql runs its text as a parameterised query.
 using System.Data;
 using MySqlConnector;
 
@@ -10,9 +8,6 @@ namespace SqlServerStandIn;
 
 public sealed class MariaDbCalls : IDisposable
 {
-    static readonly ConcurrentDictionary<string, List<(string Name, string Mode)>> Procedures =
-        new ConcurrentDictionary<string, List<(string, string)>>(StringComparer.OrdinalIgnoreCase);
-
     readonly MySqlConnection connection;
 
     public MariaDbCalls(string connectionString)
@@ -27,8 +22,7 @@ public sealed class MariaDbCalls : IDisposable
     public void Run(Call call, TdsReply reply, bool batch)
     {
         byte endToken = batch ? (byte)0xfd : (byte)0xfe;
-        string procedure = call.Procedure == null ? null : call.Procedure.Replace("[", "").Replace("]", "");
-        if (procedure != null && procedure.Contains('.')) procedure = procedure.Substring(procedure.LastIndexOf('.') + 1);
+        string procedure = call.Procedure;
         try
         {
             int affected, status = 0;
@@ -59,12 +53,9 @@ public sealed class MariaDbCalls : IDisposable
 
     int CallProcedure(string procedure, List<CallParameter> given, TdsReply reply, out int status)
     {
-        List<(string Name, string Mode)> declared = Procedures.GetOrAdd(procedure, ReadParameters);
+        List<(string Name, string Mode)> declared = ReadParameters(procedure);
         if (declared == null)
-        {
-            Procedures.TryRemove(procedure, out _);
             throw new StandInException(2812, "Could not find stored procedure '" + procedure + "'.");
-        }
         foreach (var p in given)
             if (!declared.Any(d => string.Equals(d.Name, p.Name, StringComparison.OrdinalIgnoreCase)))
                 throw new StandInException(8145, "@" + p.Name + " is not a parameter for procedure " + procedure + ".");
@@ -145,9 +136,7 @@ public sealed class MariaDbCalls : IDisposable
                 reply.Bytes(0xd1);
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    object value = reader.IsDBNull(i) ? DBNull.Value : reader.GetValue(i);
-                    if (value is DateOnly date) value = date.ToDateTime(TimeOnly.MinValue);
-                    columns[i].Item2.WriteValue(reply, value);
+                    columns[i].Item2.WriteValue(reply, reader.IsDBNull(i) ? DBNull.Value : reader.GetValue(i));
                 }
                 rows++;
             }
@@ -159,12 +148,12 @@ public sealed class MariaDbCalls : IDisposable
 
     static TdsType ColumnType(Type type, int? scale)
     {
-        if (type == typeof(long) || type == typeof(ulong) || type == typeof(uint)) return TdsType.BigInt;
-        if (type == typeof(int) || type == typeof(short) || type == typeof(ushort) || type == typeof(sbyte) || type == typeof(byte)) return TdsType.Int;
+        if (type == typeof(long) || type == typeof(ulong)) return TdsType.BigInt;
+        if (type == typeof(int)) return TdsType.Int;
         if (type == typeof(bool)) return TdsType.Bit;
-        if (type == typeof(double) || type == typeof(float)) return TdsType.Float;
+        if (type == typeof(double)) return TdsType.Float;
         if (type == typeof(decimal)) return TdsType.Decimal(scale ?? 0);
-        if (type == typeof(DateTime) || type == typeof(DateOnly)) return TdsType.DateTime;
+        if (type == typeof(DateTime)) return TdsType.DateTime;
         if (type == typeof(Guid)) return TdsType.UniqueIdentifier;
         if (type == typeof(byte[])) return TdsType.Bytes;
         return TdsType.String;

@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: one client connection. Reads SqlClient's TDS messages (PRELOGIN,
-// LOGIN7, RPC, SQL batch, attention) and answers them, running each call on MariaDB.
+// LOGIN7, RPC, SQL batch) and answers them, running each call on MariaDB.
 using System.Net.Sockets;
 using System.Text;
 
@@ -7,7 +7,7 @@ namespace SqlServerStandIn;
 
 public sealed class TdsSession
 {
-    const byte PreLogin = 0x12, Login7 = 0x10, Rpc = 0x03, SqlBatch = 0x01, Attention = 0x06;
+    const byte PreLogin = 0x12, Login7 = 0x10, Rpc = 0x03, SqlBatch = 0x01;
     static readonly byte[] PreLoginReply =
     {
         0x00, 0x00, 0x1a, 0x00, 0x06, 0x01, 0x00, 0x20, 0x00, 0x01, 0x02, 0x00, 0x21, 0x00, 0x01,
@@ -41,7 +41,6 @@ public sealed class TdsSession
                     case Login7: Send(LoginReply()); break;
                     case Rpc: Send(Answer(() => ReadRpc(body), false)); break;
                     case SqlBatch: Send(Answer(() => ReadBatch(body), true)); break;
-                    case Attention: Send(TdsReply.Done(0xfd, 0x0020, 0, 0)); break;
                     default: throw new InvalidDataException("unexpected TDS message type " + type);
                 }
             }
@@ -91,7 +90,6 @@ public sealed class TdsSession
     {
         int headers = BitConverter.ToInt32(body, 0);
         string text = Encoding.Unicode.GetString(body, headers, body.Length - headers).Trim().TrimEnd(';').Trim();
-        if (text.StartsWith("exec ", StringComparison.OrdinalIgnoreCase)) text = text.Substring(5).Trim();
         return new Call { Procedure = text };
     }
 

@@ -21,12 +21,13 @@ public sealed class TdsReader
     public string UnicodeString(int chars) => Encoding.Unicode.GetString(Bytes(chars * 2));
 }
 
-/// <summary>A TDS TYPE_INFO: the type byte and its length, precision and scale.</summary>
+/// <summary>A TDS TYPE_INFO: the type byte and its length, precision and scale. The types here are
+/// those of the parameters that SqlClient sends for the library's and the membership provider's
+/// values (NumericN for decimal) and of the result columns that the schema returns (DecimalN).</summary>
 public sealed class TdsType
 {
-    public const byte IntN = 0x26, FltN = 0x6d, DateTimeN = 0x6f, BitN = 0x68, Guid = 0x24, MoneyN = 0x6e,
-        DecimalN = 0x6a, NumericN = 0x6c, NVarChar = 0xe7, NChar = 0xef, VarChar = 0xa7, Char = 0xaf,
-        VarBinary = 0xa5, Binary = 0xad, NText = 0x63, Text = 0x23, Image = 0x22, DateN = 0x28, DateTime2N = 0x2a;
+    public const byte IntN = 0x26, FltN = 0x6d, DateTimeN = 0x6f, BitN = 0x68, Guid = 0x24,
+        DecimalN = 0x6a, NumericN = 0x6c, NVarChar = 0xe7, VarBinary = 0xa5;
     static readonly byte[] Collation = { 0x09, 0x04, 0xd0, 0x00, 0x34 };
     static readonly DateTime Epoch1900 = new DateTime(1900, 1, 1);
 
@@ -44,19 +45,15 @@ public sealed class TdsType
     public static TdsType Bytes => new TdsType { Type = VarBinary, Length = 0xffff };
     public static TdsType Decimal(int scale) => new TdsType { Type = DecimalN, Length = 17, Precision = 38, Scale = (byte)Math.Min(scale, 28) };
 
-    bool IsUShortLength => Type == NVarChar || Type == NChar || Type == VarChar || Type == Char || Type == VarBinary || Type == Binary;
-    bool IsLongLength => Type == NText || Type == Text || Type == Image;
-    bool HasCollation => Type == NVarChar || Type == NChar || Type == VarChar || Type == Char || Type == NText || Type == Text;
+    bool IsUShortLength => Type == NVarChar || Type == VarBinary;
+    bool HasPrecision => Type == DecimalN || Type == NumericN;
 
     public static TdsType Read(TdsReader r)
     {
         var t = new TdsType { Type = r.Byte() };
-        if (t.IsUShortLength) t.Length = r.UInt16();
-        else if (t.IsLongLength) t.Length = (int)r.UInt32();
-        else if (t.Type == DateTime2N) t.Scale = r.Byte();
-        else if (t.Type != DateN) t.Length = r.Byte();
-        if (t.Type == DecimalN || t.Type == NumericN) { t.Precision = r.Byte(); t.Scale = r.Byte(); }
-        if (t.HasCollation) r.Skip(5);
+        t.Length = t.IsUShortLength ? r.UInt16() : r.Byte();
+        if (t.HasPrecision) { t.Precision = r.Byte(); t.Scale = r.Byte(); }
+        if (t.Type == NVarChar) r.Skip(5);
         return t;
     }
 
@@ -65,39 +62,24 @@ public sealed class TdsType
         byte[] raw;
         if (IsUShortLength && Length == 0xffff) raw = ReadPlp(r);
         else if (IsUShortLength) { int n = r.UInt16(); raw = n == 0xffff ? null : r.Bytes(n); }
-        else if (IsLongLength) { uint n = r.UInt32(); raw = n == 0xffffffff ? null : r.Bytes((int)n); }
         else { int n = r.Byte(); raw = n == 0 ? null : r.Bytes(n); }
         if (raw == null) return DBNull.Value;
         switch (Type)
         {
-            case IntN:
-                return raw.Length switch { 1 => raw[0], 2 => BitConverter.ToInt16(raw), 4 => BitConverter.ToInt32(raw), _ => (object)BitConverter.ToInt64(raw) };
-            case FltN: return raw.Length == 4 ? BitConverter.ToSingle(raw) : BitConverter.ToDouble(raw);
+            case IntN: return raw.Length == 4 ? BitConverter.ToInt32(raw) : (object)BitConverter.ToInt64(raw);
+            case FltN: return BitConverter.ToDouble(raw);
             case BitN: return raw[0] != 0;
             case Guid: return new System.Guid(raw);
-            case MoneyN:
-                long money = raw.Length == 4 ? BitConverter.ToInt32(raw) : ((long)BitConverter.ToInt32(raw, 0) << 32) | BitConverter.ToUInt32(raw, 4);
-                return money / 10000m;
-            case DecimalN:
             case NumericN:
                 var magnitude = new BigInteger(raw.AsSpan(1), isUnsigned: true);
                 decimal d = (decimal)magnitude / (decimal)BigInteger.Pow(10, Scale);
                 return raw[0] == 1 ? d : -d;
             case DateTimeN:
-                if (raw.Length == 4) return Epoch1900.AddDays(BitConverter.ToUInt16(raw)).AddMinutes(BitConverter.ToUInt16(raw, 2));
                 return Epoch1900.AddDays(BitConverter.ToInt32(raw)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(raw, 4) * 10 / 3.0));
-            case DateN: return System.DateTime.MinValue.AddDays(ThreeBytes(raw, 0));
-            case DateTime2N:
-                long units = 0;
-                for (int i = raw.Length - 4; i >= 0; i--) units = (units << 8) | raw[i];
-                return System.DateTime.MinValue.AddDays(ThreeBytes(raw, raw.Length - 3)).AddTicks(units * (long)Math.Pow(10, 7 - Scale));
-            case NVarChar: case NChar: case NText: return Encoding.Unicode.GetString(raw);
-            case VarChar: case Char: case Text: return Encoding.Latin1.GetString(raw);
+            case NVarChar: return Encoding.Unicode.GetString(raw);
             default: return raw;
         }
     }
-
-    static int ThreeBytes(byte[] b, int at) => b[at] | (b[at + 1] << 8) | (b[at + 2] << 16);
 
     static byte[] ReadPlp(TdsReader r)
     {
@@ -111,14 +93,13 @@ public sealed class TdsType
     {
         w.Bytes(Type);
         if (IsUShortLength) w.UInt16((ushort)Length);
-        else if (IsLongLength) w.UInt32((uint)Length);
-        else if (Type == DateTime2N) w.Bytes(Scale);
-        else if (Type != DateN) w.Bytes((byte)Length);
-        if (Type == DecimalN || Type == NumericN) w.Bytes(Precision, Scale);
-        if (HasCollation) w.Bytes(Collation);
+        else w.Bytes((byte)Length);
+        if (HasPrecision) w.Bytes(Precision, Scale);
+        if (Type == NVarChar) w.Bytes(Collation);
     }
 
-    /// <summary>Writes a value in this type's form; the types that replies use.</summary>
+    /// <summary>Writes a value in this type's form: a result column's (PLP for strings and bytes) or
+    /// an output parameter's.</summary>
     public void WriteValue(TdsReply w, object value)
     {
         bool isNull = value == null || value is DBNull;
@@ -127,7 +108,6 @@ public sealed class TdsType
             case NVarChar:
             case VarBinary:
                 byte[] data = isNull ? null : Type == VarBinary ? (byte[])value : Encoding.Unicode.GetBytes(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
-                if (Length != 0xffff) { w.UInt16(isNull ? (ushort)0xffff : (ushort)data.Length); if (!isNull) w.Bytes(data); return; }
                 if (isNull) { w.UInt64(ulong.MaxValue); return; }
                 w.UInt64((ulong)data.Length);
                 if (data.Length > 0) { w.UInt32((uint)data.Length); w.Bytes(data); }
@@ -151,7 +131,6 @@ public sealed class TdsType
                 w.UInt32((uint)Math.Min(Math.Round(dt.TimeOfDay.Ticks * 3 / 100000.0), 25919999));
                 return;
             case DecimalN:
-            case NumericN:
                 decimal dec = Math.Round(Convert.ToDecimal(value), Scale);
                 int[] bits = decimal.GetBits(dec);
                 var mantissa = ((BigInteger)(uint)bits[2] << 64) | ((BigInteger)(uint)bits[1] << 32) | (uint)bits[0];

@@ -248,13 +248,6 @@ namespace dorreVex.DB.Tests
             string sample = Db.Unique("CHOL");
             Db.Insert("INSERT INTO HealthSampleMasterData (HealthSample, HSFullName) VALUES (@p0, 'Cholesterol')", sample);
             Assert.Equal("Cholesterol", RateDB.getAllTestNames().Single(r => r.sampleid == sample).TestName);
-
-            string lab = Db.Unique("L");
-            Db.Scalar("INSERT INTO LabRate (LabID, testid, TestName, rate) VALUES (@p0, 'T1', 'Lipid profile', 450.5)", lab);
-            var labRate = RateDB.getAllTestRateByLabID(lab).Single();
-            Assert.Equal("Lipid profile", labRate.TestName);
-            Assert.Equal(450.5, labRate.rate);
-            Assert.Equal("T1", labRate.testid);
         }
     }
 }

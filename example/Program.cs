@@ -4,7 +4,7 @@ using dorreVex.DB;
 
 namespace dorreVex.Example
 {
-    /// <summary>Creates a user profile with its sign-in account, reads it back and lists the countries.</summary>
+    /// <summary>Creates a user profile with its sign-in account, and reads it back.</summary>
     public static class Program
     {
         public static int Main()
@@ -24,10 +24,6 @@ namespace dorreVex.Example
             Console.WriteLine("Read back: key {0}, name {1}, email {2}, phone {3}, deleted {4}, approved {5}",
                 read.pkey, read.UserName, read.Email, read.Phone, read.IsDeleted, read.IsApproved);
 
-            CountryCollection countries = CountryDB.GetAllCountry();
-            Console.WriteLine("Countries ({0}):", countries.Count);
-            foreach (Country country in countries)
-                Console.WriteLine("  {0} {1}", country.pkey, country.name);
             return created ? 0 : 1;
         }
     }

@@ -105,17 +105,22 @@ public sealed class MariaDbCalls : IDisposable
         return affected;
     }
 
+    /// <summary>The procedure's parameters in order, or null when there is no such procedure.</summary>
     List<(string, string)> ReadParameters(string procedure)
     {
         using var command = new MySqlCommand(
-            "SELECT COUNT(*) FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_TYPE = 'PROCEDURE' AND ROUTINE_NAME = @name", connection);
+            "SELECT p.PARAMETER_NAME, p.PARAMETER_MODE FROM information_schema.ROUTINES r " +
+            "LEFT JOIN information_schema.PARAMETERS p ON p.SPECIFIC_SCHEMA = r.ROUTINE_SCHEMA AND p.SPECIFIC_NAME = r.ROUTINE_NAME " +
+            "AND p.ROUTINE_TYPE = 'PROCEDURE' AND p.ORDINAL_POSITION > 0 " +
+            "WHERE r.ROUTINE_SCHEMA = DATABASE() AND r.ROUTINE_TYPE = 'PROCEDURE' AND r.ROUTINE_NAME = @name ORDER BY p.ORDINAL_POSITION", connection);
         command.Parameters.AddWithValue("@name", procedure);
-        if (Convert.ToInt64(command.ExecuteScalar()) == 0) return null;
-        command.CommandText = "SELECT PARAMETER_NAME, PARAMETER_MODE FROM information_schema.PARAMETERS " +
-            "WHERE SPECIFIC_SCHEMA = DATABASE() AND ROUTINE_TYPE = 'PROCEDURE' AND SPECIFIC_NAME = @name AND ORDINAL_POSITION > 0 ORDER BY ORDINAL_POSITION";
-        var list = new List<(string, string)>();
+        List<(string, string)> list = null;
         using var reader = command.ExecuteReader();
-        while (reader.Read()) list.Add((reader.GetString(0), reader.GetString(1)));
+        while (reader.Read())
+        {
+            list ??= new List<(string, string)>();
+            if (!reader.IsDBNull(0)) list.Add((reader.GetString(0), reader.GetString(1)));
+        }
         return list;
     }
 

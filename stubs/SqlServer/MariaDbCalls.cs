@@ -19,6 +19,12 @@ public sealed class MariaDbCalls : IDisposable
 
     public void Dispose() => connection.Dispose();
 
+    public void Execute(string sql)
+    {
+        using var command = new MySqlCommand(sql, connection);
+        command.ExecuteNonQuery();
+    }
+
     public void Run(Call call, TdsReply reply, bool batch)
     {
         byte endToken = batch ? (byte)0xfd : (byte)0xfe;

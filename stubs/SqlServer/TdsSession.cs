@@ -1,5 +1,6 @@
 // Stand-in for SQL Server: one client connection. Reads SqlClient's TDS messages (PRELOGIN,
-// LOGIN7, RPC, SQL batch) and answers them, running each call on MariaDB.
+// LOGIN7, RPC, SQL batch, transaction manager request) and answers them, running each call on
+// MariaDB.
 using System.Net.Sockets;
 using System.Text;
 
@@ -7,7 +8,7 @@ namespace SqlServerStandIn;
 
 public sealed class TdsSession
 {
-    const byte PreLogin = 0x12, Login7 = 0x10, Rpc = 0x03, SqlBatch = 0x01;
+    const byte PreLogin = 0x12, Login7 = 0x10, Rpc = 0x03, SqlBatch = 0x01, TransactionManager = 0x0e;
     static readonly byte[] PreLoginReply =
     {
         0x00, 0x00, 0x1a, 0x00, 0x06, 0x01, 0x00, 0x20, 0x00, 0x01, 0x02, 0x00, 0x21, 0x00, 0x01,
@@ -18,6 +19,7 @@ public sealed class TdsSession
     readonly TcpClient client;
     readonly NetworkStream stream;
     readonly MariaDbCalls calls;
+    long transactions;
 
     public TdsSession(TcpClient client, string mariaDb)
     {
@@ -41,6 +43,7 @@ public sealed class TdsSession
                     case Login7: Send(LoginReply()); break;
                     case Rpc: Send(Answer(() => ReadRpc(body), false)); break;
                     case SqlBatch: Send(Answer(() => ReadBatch(body), true)); break;
+                    case TransactionManager: Send(Transaction(body)); break;
                     default: throw new InvalidDataException("unexpected TDS message type " + type);
                 }
             }
@@ -69,6 +72,39 @@ public sealed class TdsSession
             reply = new TdsReply();
             reply.Error(50000, ex.Message, null);
             reply.Bytes(TdsReply.Done(batch ? (byte)0xfd : (byte)0xfe, 0x0002, 0xe0, 0));
+        }
+        return reply.ToArray();
+    }
+
+    // Transaction manager request: ALL_HEADERS, then the request type: 5 begin, 7 commit, 8 roll
+    // back a local transaction, on this session's MariaDB connection (isolation level left to
+    // MariaDB). The reply's ENVCHANGE hands SqlClient the transaction's 8-byte descriptor.
+    byte[] Transaction(byte[] body)
+    {
+        int request = BitConverter.ToUInt16(body, BitConverter.ToInt32(body, 0));
+        var reply = new TdsReply();
+        try
+        {
+            calls.Execute(request switch
+            {
+                5 => "START TRANSACTION",
+                7 => "COMMIT",
+                8 => "ROLLBACK",
+                _ => throw new NotSupportedException("transaction manager request " + request + " is not served"),
+            });
+            byte[] descriptor = BitConverter.GetBytes(request == 5 ? ++transactions : transactions);
+            reply.Bytes(0xe3, 11, 0x00, (byte)(request == 5 ? 8 : request + 2));
+            if (request != 5) reply.Bytes(0x00);
+            reply.Bytes(0x08);
+            reply.Bytes(descriptor);
+            if (request == 5) reply.Bytes(0x00);
+            reply.Bytes(TdsReply.Done(0xfd, 0, 0, 0));
+        }
+        catch (Exception ex) when (!(ex is IOException))
+        {
+            reply = new TdsReply();
+            reply.Error(50000, ex.Message, null);
+            reply.Bytes(TdsReply.Done(0xfd, 0x0002, 0, 0));
         }
         return reply.ToArray();
     }

@@ -189,7 +189,7 @@ namespace dorreVex.DB
                         cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         cmd.Parameters.AddWithValue("@LabID", _lrt.LabID);
                         cmd.Parameters.AddWithValue("@revenue_type", _lrt.type);
-                        cmd.Parameters.AddWithValue("@revenue",_lrt.rate);
+                        cmd.Parameters.AddWithValue("@revenue",_lrt.revenue);
                         cmd.Parameters.AddWithValue("@last_update",_lrt.CreatedDate);
                         
                         

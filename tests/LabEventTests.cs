@@ -60,7 +60,7 @@ namespace dorreVex.DB.Tests
             Assert.True(LabDB.InsertOrUpdateLabRevenue(entry, 0));
             Assert.Equal(25m, Db.Scalar("SELECT revenue FROM LabRevenue WHERE LabID = @p0", lab));
 
-            Assert.True(LabDB.UpdatelabdetregByRevenue(new LabRevenueType { LabID = lab, type = "Commission", rate = 30, CreatedDate = Day.AddDays(1) }));
+            Assert.True(LabDB.UpdatelabdetregByRevenue(new LabRevenueType { LabID = lab, type = "Commission", rate = 12, revenue = 30, CreatedDate = Day.AddDays(1) }));
             Assert.Equal(30m, Db.Scalar("SELECT revenue FROM LabRevenue WHERE LabID = @p0 AND revenue_type = 'Commission'", lab));
         }
 

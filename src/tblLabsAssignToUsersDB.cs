@@ -13,24 +13,28 @@ namespace dorreVex.DB
     public class tblLabsAssignToUsersDB
     {
         /// <summary>
-        /// Replaces all of a user's lab assignments. The old ones are deleted first on a separate
-        /// connection, then each lab is inserted through CreateAssignLab. There is no transaction
-        /// spanning both steps, so if an insert fails after the delete, the user is left with only
-        /// the labs inserted so far. An empty or all-blank list removes every lab and returns
-        /// false.
+        /// Replaces all of a user's lab assignments. The old ones are deleted as DeleteLabsByUser
+        /// does, then each lab is inserted through CreateAssignLab, all in one transaction: if an
+        /// insert fails, closing the connection rolls it back and the user keeps the old labs. An
+        /// empty or all-blank list removes every lab and returns false.
         /// </summary>
         public static bool AssignLabsToUser(List<string> LabIDs, string UserIdPkey)
         {
-            // The delete must run before the inserts, or the old assignments would remain
-            // alongside the new ones. Its result is ignored. A failure here throws before any
-            // insert runs.
-            DeleteLabsByUser(UserIdPkey);
             bool IsAssigned = false;
             using (SqlConnection Con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
                 {
                     Con.Open();
+                    SqlTransaction transaction = Con.BeginTransaction();
+                    // The delete must run before the inserts, or the old assignments would remain
+                    // alongside the new ones. Its result is ignored.
+                    using (SqlCommand com = new SqlCommand("DeleteLabsByUser", Con, transaction))
+                    {
+                        com.CommandType = CommandType.StoredProcedure;
+                        com.Parameters.AddWithValue("@UserIDPkey", UserIdPkey);
+                        com.ExecuteNonQuery();
+                    }
                     foreach (string CreatLabId in LabIDs)
                     {
                         // Blank or whitespace-only IDs are skipped. A null entry throws a
@@ -42,6 +46,7 @@ namespace dorreVex.DB
                                 try
                                 {
                                     com.CommandType = CommandType.StoredProcedure;
+                                    com.Transaction = transaction;
                                     com.Parameters.AddWithValue("@LabIDPKey", CreatLabId);
                                     com.Parameters.AddWithValue("@UserIDPkey", UserIdPkey);
                                     int ret = com.ExecuteNonQuery();
@@ -61,6 +66,7 @@ namespace dorreVex.DB
                             }
                         }
                     }
+                    transaction.Commit();
                     Con.Close();
                 }
                 catch (Exception ex)

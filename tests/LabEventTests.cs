@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using dorreVex.BO;
 using dorreVex.BO.Collection;
@@ -227,6 +228,9 @@ namespace dorreVex.DB.Tests
             Assert.True(tblLabsAssignToUsersDB.AssignLabsToUser(new List<string> { "L1", " ", "L2" }, user));
             Assert.True(tblLabsAssignToUsersDB.AssignLabsToUser(new List<string> { "L3" }, user));
             string role = null;
+            Assert.Equal(new List<string> { "L3" }, UserProfileDB.GetAllUserInfoWithRoleByUserId(user, ref role));
+            // A lab ID too long to store fails the second insert: the user keeps the old labs.
+            Assert.Throws<SqlException>(() => tblLabsAssignToUsersDB.AssignLabsToUser(new List<string> { "L4", new string('L', 60) }, user));
             Assert.Equal(new List<string> { "L3" }, UserProfileDB.GetAllUserInfoWithRoleByUserId(user, ref role));
 
             Assert.True(tblLabsAssignToUsersDB.DeleteLabsByUser(user));

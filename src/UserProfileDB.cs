@@ -25,6 +25,7 @@ namespace dorreVex.DB
             using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 MembershipCreateStatus status;
+                SqlTransaction transaction = null;
                 try
                 {
 
@@ -38,6 +39,8 @@ namespace dorreVex.DB
                         cmd.Parameters.AddWithValue("@Image", _userp.Image);
 
                         connection.Open();
+                        transaction = connection.BeginTransaction();
+                        cmd.Transaction = transaction;
                         try
                         {
                             if (cmd.ExecuteNonQuery() >= 0)
@@ -58,15 +61,21 @@ namespace dorreVex.DB
                     throw ex;
                 }
                 // Runs only after the database call succeeded, since any failure above rethrows.
-                // Question and answer are null and the account is created unapproved, so sign-in
-                // stays blocked until it is approved elsewhere.
-                Membership.CreateUser(_userp.pkey, _userp.password, _userp.Email, null, null, false, out status);
+                // An existing account (an update) is kept; else one is created, with question and
+                // answer null and unapproved, so sign-in stays blocked until it is approved
+                // elsewhere. The profile row is committed only with an account, else rolled back.
+                if (Membership.GetUser(_userp.pkey) == null)
+                    Membership.CreateUser(_userp.pkey, _userp.password, _userp.Email, null, null, false, out status);
+                else
+                    status = MembershipCreateStatus.Success;
                 if (status.Equals(MembershipCreateStatus.Success))
                 {
+                    transaction.Commit();
                     IsSubmitted = true;
                 }
                 else
                 {
+                    transaction.Rollback();
                     IsSubmitted = false;
                 }
                 connection.Close();
@@ -557,11 +566,14 @@ namespace dorreVex.DB
                     throw ex;
                 }
 
-                // GetUser returns null when no account exists for pkey, so the next line throws
-                // after the profile row is already saved; both steps are not in one transaction.
+                // GetUser returns null when no account exists for pkey: then only the profile row
+                // is updated.
                 MembershipUser userUpdate = Membership.GetUser(_userp.pkey);
-                userUpdate.Email = _userp.Email;
-                Membership.UpdateUser(userUpdate);
+                if (userUpdate != null)
+                {
+                    userUpdate.Email = _userp.Email;
+                    Membership.UpdateUser(userUpdate);
+                }
                 connection.Close();
             }
 

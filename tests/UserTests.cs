@@ -22,7 +22,15 @@ namespace dorreVex.DB.Tests
 
             Assert.True(UserProfileDB.InsertOrUpdateUserProfile(profile));
             Assert.Equal(profile.Email, Membership.GetUser(profile.pkey).Email);
-            Assert.False(UserProfileDB.InsertOrUpdateUserProfile(profile));
+            profile.UserName = "Asha K";
+            Assert.True(UserProfileDB.InsertOrUpdateUserProfile(profile));
+            Assert.Equal("Asha K", UserProfileDB.GetUserInfoByUserId(profile.pkey).UserName);
+
+            // A password the account rejects leaves no profile row behind.
+            var rejected = NewProfile("Short");
+            rejected.password = "x";
+            Assert.False(UserProfileDB.InsertOrUpdateUserProfile(rejected));
+            Assert.Null(UserProfileDB.GetUserInfoByUserId(rejected.pkey));
         }
 
         [Fact]
@@ -44,6 +52,12 @@ namespace dorreVex.DB.Tests
             Assert.Equal(1, read.isUpdated);
             Assert.Equal(new byte[] { 1, 2, 3 }, read.Signature);
             Assert.Equal(profile.Email, Membership.GetUser(profile.pkey).Email);
+
+            // A profile without a sign-in account is updated all the same.
+            var noAccount = NewProfile("Host Made");
+            Db.Scalar("INSERT INTO UserProfile (Pkey, UserName) VALUES (@p0, @p1)", noAccount.pkey, noAccount.UserName);
+            Assert.True(UserProfileDB.UpdateUserProfile(noAccount));
+            Assert.Equal(noAccount.Email, UserProfileDB.GetUserInfoByUserId(noAccount.pkey).Email);
         }
 
         [Fact]

@@ -20,12 +20,12 @@ namespace dorreVex.DB
             bool _isSuccess = false;
             try
             {
-                // The connection is created inline and is not in its own using block. Disposing
-                // the command does not dispose the connection, so it is released only by the
-                // explicit Close on the success path.
+                // The connection has its own using block, so it is released on the failure path
+                // too.
+                using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ToString()))
                 using (SqlCommand command = new SqlCommand(
                     "spInsertDevicePhysicalLocation"
-                     , new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ToString())))
+                     , connection))
                 {
                     command.CommandType = CommandType.StoredProcedure;
                     // new SqlParameter(name, value) with a value of 0 would select the (name,

@@ -182,6 +182,13 @@ namespace dorreVex.DB.Tests
             string id = NewDevice();
             Assert.True(DevicePhysicalLocationDB.InsertDevicePhysicalLocation(new DevicePhysicalLocation { DeviceID = id, Longitude = 73.83, Latitude = 15.49, CreatedOn = Day }));
             Assert.Equal(15.49, Db.Scalar("SELECT Latitude FROM DevicePhysicalLocation WHERE DeviceID = @p0", id));
+            // Failed saves (no device ID) give their connections back to the pool: none is opened
+            // anew on the server.
+            const string open = "SELECT VARIABLE_VALUE FROM information_schema.GLOBAL_STATUS WHERE VARIABLE_NAME = @p0";
+            object before = Db.Scalar(open, "THREADS_CONNECTED");
+            for (int i = 0; i < 5; i++)
+                Assert.False(DevicePhysicalLocationDB.InsertDevicePhysicalLocation(new DevicePhysicalLocation { Longitude = 1, Latitude = 2, CreatedOn = Day }));
+            Assert.Equal(before, Db.Scalar(open, "THREADS_CONNECTED"));
         }
 
         [Fact]

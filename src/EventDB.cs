@@ -177,17 +177,17 @@ return _event;
                    {
                        cmd.CommandType = System.Data.CommandType.StoredProcedure;
 
-                       cmd.Parameters.AddWithValue("@Pkey", _event.pkey);
-                       cmd.Parameters.AddWithValue("@Description", _event.Description);
-                       cmd.Parameters.AddWithValue("@eventname", _event.Name);
+                       cmd.Parameters.AddWithValue("@Pkey", (object)_event.pkey ?? DBNull.Value);
+                       cmd.Parameters.AddWithValue("@Description", (object)_event.Description ?? DBNull.Value);
+                       cmd.Parameters.AddWithValue("@eventname", (object)_event.Name ?? DBNull.Value);
                        cmd.Parameters.AddWithValue("@Fromdate", _event.FromDate);
                        cmd.Parameters.AddWithValue("@ToDate", _event.ToDate);
-                       cmd.Parameters.AddWithValue("@State", _event.State);
-                       cmd.Parameters.AddWithValue("@CountryId", _event.Country);
+                       cmd.Parameters.AddWithValue("@State", (object)_event.State ?? DBNull.Value);
+                       cmd.Parameters.AddWithValue("@CountryId", (object)_event.Country ?? DBNull.Value);
                        cmd.Parameters.AddWithValue("@IsNew", Isnew);
-                       cmd.Parameters.AddWithValue("@ZipCode", _event.ZipCode);
-                       cmd.Parameters.AddWithValue("@District", _event.District);
-                       cmd.Parameters.AddWithValue("@Village", _event.Village);
+                       cmd.Parameters.AddWithValue("@ZipCode", (object)_event.ZipCode ?? DBNull.Value);
+                       cmd.Parameters.AddWithValue("@District", (object)_event.District ?? DBNull.Value);
+                       cmd.Parameters.AddWithValue("@Village", (object)_event.Village ?? DBNull.Value);
                        conn.Open();
                        try
                        {

@@ -85,11 +85,11 @@ namespace dorreVex.DB
                     {
                         cmd.CommandType = CommandType.StoredProcedure;
                         // AddWithValue with a null property value leaves the parameter unset, so
-                        // the procedure sees it as missing rather than as NULL.
+                        // the procedure would see it as missing: sample and values go as NULL.
                         cmd.Parameters.AddWithValue("@pkey", _userhealth.pkey);
-                        cmd.Parameters.AddWithValue("@fkHealthSample", _userhealth.HealthSample);
+                        cmd.Parameters.AddWithValue("@fkHealthSample", (object)_userhealth.HealthSample ?? DBNull.Value);
                         cmd.Parameters.AddWithValue("@Pid", _userhealth.pid);
-                        cmd.Parameters.AddWithValue("@Values", _userhealth.Values);
+                        cmd.Parameters.AddWithValue("@Values", (object)_userhealth.Values ?? DBNull.Value);
                         cmd.Parameters.AddWithValue("@RequestDate", _userhealth.RequestDate);
 
                         connection.Open();

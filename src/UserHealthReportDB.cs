@@ -85,10 +85,10 @@ namespace dorreVex.DB
                     {
                         cmd.CommandType = CommandType.StoredProcedure;
                         // AddWithValue with a null property value leaves the parameter unset, so
-                        // the procedure would see it as missing: sample and values go as NULL.
-                        cmd.Parameters.AddWithValue("@pkey", _userhealth.pkey);
+                        // the procedure would see it as missing: null strings go as NULL.
+                        cmd.Parameters.AddWithValue("@pkey", (object)_userhealth.pkey ?? DBNull.Value);
                         cmd.Parameters.AddWithValue("@fkHealthSample", (object)_userhealth.HealthSample ?? DBNull.Value);
-                        cmd.Parameters.AddWithValue("@Pid", _userhealth.pid);
+                        cmd.Parameters.AddWithValue("@Pid", (object)_userhealth.pid ?? DBNull.Value);
                         cmd.Parameters.AddWithValue("@Values", (object)_userhealth.Values ?? DBNull.Value);
                         cmd.Parameters.AddWithValue("@RequestDate", _userhealth.RequestDate);
 

@@ -41,9 +41,8 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    // Convert.ToString turns a null Search into an empty string, so null and ""
-                    // both take the else branch.
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    // A null and an empty Search both take the else branch.
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -54,7 +53,7 @@ namespace dorreVex.DB
                         // declares none.
                         cmd.Parameters.Add(new SqlParameter("@Search", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(EventId)))
+                    if (!string.IsNullOrEmpty(EventId))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", EventId));
                     }
@@ -62,7 +61,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(LabID)))
+                    if (!string.IsNullOrEmpty(LabID))
                     {
                         cmd.Parameters.Add(new SqlParameter("@LabId", LabID));
                     }
@@ -138,7 +137,7 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -146,7 +145,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(EventId)))
+                    if (!string.IsNullOrEmpty(EventId))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", EventId));
                     }
@@ -154,7 +153,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(LabID)))
+                    if (!string.IsNullOrEmpty(LabID))
                     {
                         cmd.Parameters.Add(new SqlParameter("@LabId", LabID));
                     }
@@ -220,7 +219,7 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -228,7 +227,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(EventId)))
+                    if (!string.IsNullOrEmpty(EventId))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", EventId));
                     }
@@ -236,7 +235,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(LabID)))
+                    if (!string.IsNullOrEmpty(LabID))
                     {
                         cmd.Parameters.Add(new SqlParameter("@LabId", LabID));
                     }
@@ -337,7 +336,7 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -388,7 +387,7 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -396,7 +395,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(EventId)))
+                    if (!string.IsNullOrEmpty(EventId))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", EventId));
                     }
@@ -404,7 +403,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(LabID)))
+                    if (!string.IsNullOrEmpty(LabID))
                     {
                         cmd.Parameters.Add(new SqlParameter("@LabId", LabID));
                     }
@@ -450,7 +449,7 @@ namespace dorreVex.DB
             }
             catch
             {
-                return new DataSet(); ;
+                return new DataSet();
             }
 
         }
@@ -614,7 +613,7 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -622,7 +621,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(EventId)))
+                    if (!string.IsNullOrEmpty(EventId))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", EventId));
                     }
@@ -630,7 +629,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(LabID)))
+                    if (!string.IsNullOrEmpty(LabID))
                     {
                         cmd.Parameters.Add(new SqlParameter("@LabId", LabID));
                     }
@@ -743,7 +742,7 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -973,7 +972,7 @@ namespace dorreVex.DB
                     cmd.Parameters.Add(new SqlParameter("@Page", PageNo));
                     cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
 
-                    if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                    if (!string.IsNullOrEmpty(Search))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", Search));
                     }
@@ -981,7 +980,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Search", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(EventId)))
+                    if (!string.IsNullOrEmpty(EventId))
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", EventId));
                     }
@@ -989,7 +988,7 @@ namespace dorreVex.DB
                     {
                         cmd.Parameters.Add(new SqlParameter("@Eventid", null));
                     }
-                    if (!string.IsNullOrEmpty(Convert.ToString(LabID)))
+                    if (!string.IsNullOrEmpty(LabID))
                     {
                         cmd.Parameters.Add(new SqlParameter("@LabId", LabID));
                     }
@@ -1033,7 +1032,7 @@ namespace dorreVex.DB
             }
             catch
             {
-                return new DataSet(); ;
+                return new DataSet();
             }
 
         }
@@ -1113,7 +1112,6 @@ namespace dorreVex.DB
             {
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@EventId", _EventId);
-                cmd.CommandType = CommandType.StoredProcedure;
                 da = new SqlDataAdapter(cmd);
                 dt = new DataTable();
                 da.Fill(dt);

@@ -420,7 +420,7 @@ namespace dorreVex.DB
                         cmd.Parameters.Add(new SqlParameter("@RecsPerPage", NoOfRecords));
                         // Empty and null search both go as NULL. A SqlParameter whose value is
                         // null is not sent, so the procedure needs a default for @Search.
-                        if (!string.IsNullOrEmpty(Convert.ToString(Search)))
+                        if (!string.IsNullOrEmpty(Search))
                         {
                             cmd.Parameters.Add(new SqlParameter("@Search", Search));
                         }

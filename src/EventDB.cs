@@ -121,13 +121,6 @@ catch (Exception)
 }
 try
 {
-    _event.ToDate = dbRecord.GetDateTime(dbRecord.GetOrdinal("ToDate"));
-}
-catch (Exception)
-{
-}
-try
-{
     _event.ZipCode = dbRecord.GetString(dbRecord.GetOrdinal("ZipCode"));
 }
 catch (Exception)

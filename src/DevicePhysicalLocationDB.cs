@@ -40,7 +40,6 @@ namespace dorreVex.DB
                     command.ExecuteNonQuery();
 
                     command.Connection.Close();
-                    command.Dispose();
                     _isSuccess = true;
                 }
 

@@ -99,21 +99,21 @@ try
 {
     // LowLimit and HighLimit are read as strings. The columns must be text, because a numeric
     // column throws and the limit stays unset.
-    _HSMasterData.LowLimit = (dbRecord.GetString(dbRecord.GetOrdinal("LowLimit")));
+    _HSMasterData.LowLimit = dbRecord.GetString(dbRecord.GetOrdinal("LowLimit"));
 }
 catch (Exception)
 {
 }
 try
 {
-    _HSMasterData.HighLimit = (dbRecord.GetString(dbRecord.GetOrdinal("HighLimit")));
+    _HSMasterData.HighLimit = dbRecord.GetString(dbRecord.GetOrdinal("HighLimit"));
 }
 catch (Exception)
 {
 }
 try
 {
-    _HSMasterData.unit = (dbRecord.GetString(dbRecord.GetOrdinal("unit")));
+    _HSMasterData.unit = dbRecord.GetString(dbRecord.GetOrdinal("unit"));
 }
 catch (Exception)
 {

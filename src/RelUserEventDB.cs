@@ -39,10 +39,9 @@ namespace dorreVex.DB
                         con.Open();
                         try
                         {
-                            int Ret = com.ExecuteNonQuery();
                             // Zero affected rows still counts as success. Only a -1 result leaves
                             // the flag false.
-                            if (Ret >= 0)
+                            if (com.ExecuteNonQuery() >= 0)
                             {
                                 isInsertOrUpdate = true;
                             }
@@ -236,8 +235,7 @@ namespace dorreVex.DB
                             
                             try
                             {
-                                int ret = com.ExecuteNonQuery();
-                                if (ret >= 0)
+                                if (com.ExecuteNonQuery() >= 0)
                                 {
                                     // The flag is never reset, so a later item that reports -1
                                     // does not turn a true result back to false.
@@ -363,7 +361,6 @@ namespace dorreVex.DB
             }
             return userColl;
         }
-        private UserProfileCollection userColl = new UserProfileCollection();
 
 
         /// <summary>

@@ -178,8 +178,7 @@ namespace dorreVex.DB
                             com.Parameters.AddWithValue("@operatorID", _event.operatorID);
                             try
                             {
-                                int ret = com.ExecuteNonQuery();
-                                if (ret >= 0)
+                                if (com.ExecuteNonQuery() >= 0)
                                 {
                                     isAdded = true;
                                 }

@@ -31,8 +31,7 @@ namespace dorreVex.DB
                      Con.Open();
                      try
                      {
-                         int ret=com.ExecuteNonQuery();
-                         if (ret >= 0)
+                         if (com.ExecuteNonQuery() >= 0)
                          {
                              IsAdded = true;
                          }

@@ -475,7 +475,6 @@ namespace dorreVex.DB
         /// </summary>
         public static List<string> GetAllUserInfoWithRoleByUserId(string UserId, ref string RoleName)
         {
-            UserProfileCollection UserProfList = new UserProfileCollection();
             List<string> LabNames = new List<string>();
             using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {

@@ -195,11 +195,10 @@ namespace dorreVex.DB
 
                         try
                         {
-                            int retValue = cmd.ExecuteNonQuery();
 
                             // A count of 0 also counts as success, so a call that affected no rows
                             // still returns true.
-                            if (retValue >= 0)
+                            if (cmd.ExecuteNonQuery() >= 0)
                             {
                                 result = true;
                             }
@@ -407,9 +406,7 @@ namespace dorreVex.DB
 
                         try
                         {
-                            int retValue = cmd.ExecuteNonQuery();
-
-                            if (retValue >= 0)
+                            if (cmd.ExecuteNonQuery() >= 0)
                             {
                                 result = true;
                             }
@@ -628,10 +625,9 @@ namespace dorreVex.DB
 
                         try
                         {
-                            int retValue = cmd.ExecuteNonQuery();
                             // A count of 0 still returns true, and a NOCOUNT procedure returns -1,
                             // which yields false even on success.
-                            if (retValue >= 0)
+                            if (cmd.ExecuteNonQuery() >= 0)
                             {
                                 result = true;
                             }

@@ -49,8 +49,7 @@ namespace dorreVex.DB
                                     com.Transaction = transaction;
                                     com.Parameters.AddWithValue("@LabIDPKey", CreatLabId);
                                     com.Parameters.AddWithValue("@UserIDPkey", UserIdPkey);
-                                    int ret = com.ExecuteNonQuery();
-                                    if (ret >= 0)
+                                    if (com.ExecuteNonQuery() >= 0)
                                     {
                                         IsAssigned = true;
                                     }
@@ -60,9 +59,6 @@ namespace dorreVex.DB
                                     Con.Close();
                                     throw ex;
                                 }
-                                // Redundant with the enclosing using block. Disposing twice has no
-                                // effect.
-                                com.Dispose();
                             }
                         }
                     }
@@ -97,8 +93,7 @@ namespace dorreVex.DB
                         Con.Open();
                         try
                         {
-                            int ret = com.ExecuteNonQuery();
-                            if (ret >= 0)
+                            if (com.ExecuteNonQuery() >= 0)
                             {
                                 IsDeteted = true;
                             }

@@ -164,7 +164,7 @@ namespace dorreVex.DB
 
         }
 
-        public static DeviceCollection GetGetAllDeviceDetailsByUserID(string UsreIdPkey, string DeviceID)
+        public static DeviceCollection GetGetAllDeviceDetailsByUserID(string UserIdPkey, string DeviceID)
         {
             DeviceCollection _colldevice = new DeviceCollection();
             using (SqlConnection oConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
@@ -174,7 +174,7 @@ namespace dorreVex.DB
                     using (SqlCommand oCommand = new SqlCommand("GetGetAllDeviceDetailsByUserID", oConnection))
                     {
                         oCommand.CommandType = CommandType.StoredProcedure;
-                        oCommand.Parameters.AddWithValue("@Pkey", UsreIdPkey);
+                        oCommand.Parameters.AddWithValue("@Pkey", UserIdPkey);
                         if (DeviceID != "")
                         {
                             oCommand.Parameters.AddWithValue("@DeviceID", DeviceID);
@@ -406,18 +406,18 @@ namespace dorreVex.DB
                             }
 
                         }
-                        catch (Exception exd)
+                        catch (Exception ex)
                         {
                             oConnection.Close();
-                            throw exd;
+                            throw ex;
                         }
                         oConnection.Close();
                     }
                 }
-                catch (Exception eInner)
+                catch (Exception ex)
                 {
                     oConnection.Close();
-                    throw eInner;
+                    throw ex;
                 }
                 return _result;
             }

@@ -21,7 +21,7 @@ namespace dorreVex.DB
        /// </summary>
        public static EventUserCollection GetAllUserEventByMobileNo(string key)
        {
-           EventUserCollection Collections = new EventUserCollection();
+           EventUserCollection _EventUserCollection = new EventUserCollection();
            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
            {
                try
@@ -42,7 +42,7 @@ namespace dorreVex.DB
 
                                    while (dr.Read())
                                    {
-                                       Collections.Add(FillDataRecord(dr));
+                                       _EventUserCollection.Add(FillDataRecord(dr));
                                    }
                                }
                            }
@@ -68,7 +68,7 @@ namespace dorreVex.DB
 
                conn.Close();
            }
-           return Collections;
+           return _EventUserCollection;
 
        }
        /// <summary>
@@ -180,7 +180,7 @@ namespace dorreVex.DB
        /// </summary>
        public static EventUserCollection GetAllUserEventDetailByMobileNo(string MobileNo)
        {
-           EventUserCollection Collections = new EventUserCollection();
+           EventUserCollection _EventUserCollection = new EventUserCollection();
            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
            {
                try
@@ -201,7 +201,7 @@ namespace dorreVex.DB
 
                                    while (dr.Read())
                                    {
-                                       Collections.Add(FillServiceDataRecord(dr));
+                                       _EventUserCollection.Add(FillServiceDataRecord(dr));
                                    }
                                }
                            }
@@ -227,7 +227,7 @@ namespace dorreVex.DB
 
                conn.Close();
            }
-           return Collections;
+           return _EventUserCollection;
 
        }
        /// <summary>
@@ -431,7 +431,7 @@ namespace dorreVex.DB
        /// </summary>
        public static EventUserCollection GetAllUserByEvent(string eventname)
        {
-           EventUserCollection Collections = new EventUserCollection();
+           EventUserCollection _EventUserCollection = new EventUserCollection();
            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
            {
                try
@@ -452,7 +452,7 @@ namespace dorreVex.DB
 
                                    while (dr.Read())
                                    {
-                                       Collections.Add(FillServiceDataRecord(dr));
+                                       _EventUserCollection.Add(FillServiceDataRecord(dr));
                                    }
                                }
                            }
@@ -478,7 +478,7 @@ namespace dorreVex.DB
 
                conn.Close();
            }
-           return Collections;
+           return _EventUserCollection;
 
        }
 
@@ -489,7 +489,7 @@ namespace dorreVex.DB
        /// </summary>
        public static EventUserCollection GetAllUserByDate(DateTime datefrom,DateTime dateto)
        {
-           EventUserCollection Collections = new EventUserCollection();
+           EventUserCollection _EventUserCollection = new EventUserCollection();
            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
            {
                try
@@ -511,7 +511,7 @@ namespace dorreVex.DB
 
                                    while (dr.Read())
                                    {
-                                       Collections.Add(FillServiceDataRecord(dr));
+                                       _EventUserCollection.Add(FillServiceDataRecord(dr));
                                    }
                                }
                            }
@@ -537,7 +537,7 @@ namespace dorreVex.DB
 
                conn.Close();
            }
-           return Collections;
+           return _EventUserCollection;
 
        }
        /// <summary>
@@ -546,7 +546,7 @@ namespace dorreVex.DB
        /// </summary>
        public static EventUserCollection getAllUserByLab(string labname)
        {
-           EventUserCollection Collections = new EventUserCollection();
+           EventUserCollection _EventUserCollection = new EventUserCollection();
            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
            {
                try
@@ -567,7 +567,7 @@ namespace dorreVex.DB
 
                                    while (dr.Read())
                                    {
-                                       Collections.Add(FillServiceDataRecord(dr));
+                                       _EventUserCollection.Add(FillServiceDataRecord(dr));
                                    }
                                }
                            }
@@ -593,7 +593,7 @@ namespace dorreVex.DB
 
                conn.Close();
            }
-           return Collections;
+           return _EventUserCollection;
 
        }
     }

@@ -321,7 +321,7 @@ namespace dorreVex.DB
 /// </summary>
 public static byte[] GetPatientReportBytes(string labID, string patientCode)
     {
-           byte[] bt = null;
+           byte[] reportBytes = null;
 
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
@@ -336,11 +336,11 @@ public static byte[] GetPatientReportBytes(string labID, string patientCode)
                         {
                             object result = cmd.ExecuteScalar();
                             // When no row matches, ExecuteScalar returns null rather than DBNull.
-                            // That value passes this check and casts to a null array, so bt stays
-                            // null.
+                            // That value passes this check and casts to a null array, so
+                            // reportBytes stays null.
                             if (result != DBNull.Value)
                             {
-                                bt = (byte[])result;
+                                reportBytes = (byte[])result;
                             }
                         }
                         catch (Exception ex)
@@ -358,7 +358,7 @@ public static byte[] GetPatientReportBytes(string labID, string patientCode)
                 }
             }
 
-            return bt;   
+            return reportBytes;   
     }
 }
 }

@@ -68,7 +68,7 @@ namespace dorreVex.DB
         /// </summary>
         public static ManageValidationKey GetValidationKeyByPid(string Pid)
         {
-            ManageValidationKey _ctr = null;
+            ManageValidationKey _Vkey = null;
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                
@@ -93,7 +93,7 @@ namespace dorreVex.DB
                                     {
                                         // Each row overwrites the one before, so the final row of
                                         // the result set wins.
-                                        _ctr = FillDataRecord(dbRecord);
+                                        _Vkey = FillDataRecord(dbRecord);
                                     }
                                 }
                             }
@@ -117,7 +117,7 @@ namespace dorreVex.DB
 
                 dbConn.Close();
             }
-            return _ctr;
+            return _Vkey;
         }
 
         /// <summary>
@@ -126,24 +126,24 @@ namespace dorreVex.DB
         /// </summary>
         private static ManageValidationKey FillDataRecord(IDataRecord dbRecord)
         {
-            ManageValidationKey _ctr = new ManageValidationKey();
+            ManageValidationKey _Vkey = new ManageValidationKey();
 
             try
             {
                 // GetString throws on DBNull, and the empty catch turns that into an unset
                 // MobileNo.
-                _ctr.MobileNo = dbRecord.GetString(dbRecord.GetOrdinal("MobileNo"));
+                _Vkey.MobileNo = dbRecord.GetString(dbRecord.GetOrdinal("MobileNo"));
             }
             catch (Exception ex)
             { }
             try
             {
-                _ctr.ValidationKey = dbRecord.GetString(dbRecord.GetOrdinal("ValidationKey"));
+                _Vkey.ValidationKey = dbRecord.GetString(dbRecord.GetOrdinal("ValidationKey"));
             }
             catch (Exception ex)
             { }
 
-            return _ctr;
+            return _Vkey;
 
         }
 
@@ -153,7 +153,7 @@ namespace dorreVex.DB
         /// </summary>
         public static ManageValidationKey GetValidationKeyByMobileNo(string MobileNo)
         {
-            ManageValidationKey _ctr = null;
+            ManageValidationKey _Vkey = null;
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
 
@@ -174,7 +174,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ctr = FillDataRecord(dbRecord);
+                                        _Vkey = FillDataRecord(dbRecord);
                                     }
                                 }
                             }
@@ -198,7 +198,7 @@ namespace dorreVex.DB
 
                 dbConn.Close();
             }
-            return _ctr;
+            return _Vkey;
         }
     }
 }

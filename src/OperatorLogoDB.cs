@@ -96,7 +96,7 @@ namespace dorreVex.DB
         /// </summary>
         public static OperatorLogo GetOperatorLogo()
         {
-            OperatorLogo _ctr = null;
+            OperatorLogo _logo = null;
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -113,7 +113,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ctr = FillDataRecord(dbRecord);
+                                        _logo = FillDataRecord(dbRecord);
                                     }
                                 }
                             }
@@ -134,7 +134,7 @@ namespace dorreVex.DB
                 }
                 dbConn.Close();
             }
-            return _ctr;
+            return _logo;
         }
 
         /// <summary>
@@ -143,13 +143,13 @@ namespace dorreVex.DB
         /// </summary>
         private static OperatorLogo FillDataRecord(IDataRecord dbRecord)
         {
-            OperatorLogo _ctr = new OperatorLogo();
-            _ctr.pkey = dbRecord.GetString(dbRecord.GetOrdinal("pkey"));
-            try { _ctr.Logo = dbRecord.GetString(dbRecord.GetOrdinal("Logo")); }
+            OperatorLogo _logo = new OperatorLogo();
+            _logo.pkey = dbRecord.GetString(dbRecord.GetOrdinal("pkey"));
+            try { _logo.Logo = dbRecord.GetString(dbRecord.GetOrdinal("Logo")); }
             catch (Exception ex) { }
-            try { _ctr.RequestDate = dbRecord.GetDateTime(dbRecord.GetOrdinal("RequestDate")); }
+            try { _logo.RequestDate = dbRecord.GetDateTime(dbRecord.GetOrdinal("RequestDate")); }
             catch (Exception ex) { }
-            return _ctr;
+            return _logo;
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace dorreVex.DB
         public static PathologistSignature GetSignatureStatusUserEvent(string UserId)
         {
 
-            PathologistSignature _ctr = null;
+            PathologistSignature _psign = null;
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -91,7 +91,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ctr = FillDataRecord(dbRecord);
+                                        _psign = FillDataRecord(dbRecord);
 
                                     }
 
@@ -116,7 +116,7 @@ namespace dorreVex.DB
                 dbConn.Close();
 
             }
-            return _ctr;
+            return _psign;
 
         }
 
@@ -126,28 +126,28 @@ namespace dorreVex.DB
         /// </summary>
         private static PathologistSignature FillDataRecord(IDataRecord dbRecord)
         {
-            PathologistSignature _ctr = new PathologistSignature();
+            PathologistSignature _psign = new PathologistSignature();
 
             // Each bare catch swallows DBNull and missing-column errors, so a partly filled object
             // is a normal result, not an error.
-            try { _ctr.fkEvent = dbRecord.GetString(dbRecord.GetOrdinal("fkEvent")); }
+            try { _psign.fkEvent = dbRecord.GetString(dbRecord.GetOrdinal("fkEvent")); }
             catch { }
-            try { _ctr.fkUserId = dbRecord.GetString(dbRecord.GetOrdinal("fkUserId")); }
+            try { _psign.fkUserId = dbRecord.GetString(dbRecord.GetOrdinal("fkUserId")); }
             catch { }
-            try { _ctr.fkPathologist = dbRecord.GetString(dbRecord.GetOrdinal("fkPathologist")); }
+            try { _psign.fkPathologist = dbRecord.GetString(dbRecord.GetOrdinal("fkPathologist")); }
             catch { }
-            try { _ctr.OnDate = dbRecord.GetDateTime(dbRecord.GetOrdinal("OnDate")); }
+            try { _psign.OnDate = dbRecord.GetDateTime(dbRecord.GetOrdinal("OnDate")); }
             catch { }
-            try { _ctr.Comments = dbRecord.GetString(dbRecord.GetOrdinal("Comments")); }
+            try { _psign.Comments = dbRecord.GetString(dbRecord.GetOrdinal("Comments")); }
             catch { }
-            try { _ctr.Signature = dbRecord.GetString(dbRecord.GetOrdinal("Signature")); }
+            try { _psign.Signature = dbRecord.GetString(dbRecord.GetOrdinal("Signature")); }
             catch { }
-            try { _ctr.UserName = dbRecord.GetString(dbRecord.GetOrdinal("UserName")); }
+            try { _psign.UserName = dbRecord.GetString(dbRecord.GetOrdinal("UserName")); }
             catch { }
-            try { _ctr.qualification = dbRecord.GetString(dbRecord.GetOrdinal("qualification")); }
+            try { _psign.qualification = dbRecord.GetString(dbRecord.GetOrdinal("qualification")); }
             catch (Exception ex) { }
 
-            return _ctr;
+            return _psign;
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace dorreVex.DB
         /// </summary>
         public static PathologistSignatureCollection GetUserSignatureDetails(string pid)
         {
-            PathologistSignatureCollection _ActionList = new PathologistSignatureCollection();
+            PathologistSignatureCollection _PathologistSignatureCollection = new PathologistSignatureCollection();
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -179,7 +179,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ActionList.Add(FillDataRecord(dbRecord));
+                                        _PathologistSignatureCollection.Add(FillDataRecord(dbRecord));
 
                                     }
 
@@ -204,7 +204,7 @@ namespace dorreVex.DB
                 dbConn.Close();
 
             }
-            return _ActionList;
+            return _PathologistSignatureCollection;
         }
 
     }

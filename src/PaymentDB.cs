@@ -70,7 +70,7 @@ namespace dorreVex.DB
         /// </summary>
         public static PaymentCollection GetPaymentDetailsBylabid(string labid)
         {
-            PaymentCollection _ActionList = new PaymentCollection();
+            PaymentCollection _PaymentCollection = new PaymentCollection();
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -91,7 +91,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ActionList.Add(FillDataRecord(dbRecord));
+                                        _PaymentCollection.Add(FillDataRecord(dbRecord));
 
                                     }
 
@@ -118,7 +118,7 @@ namespace dorreVex.DB
                 dbConn.Close();
 
             }
-            return _ActionList;
+            return _PaymentCollection;
         }
         /// <summary>
         /// Shared reader for payment lists and balance lookups. The balance comes from the column

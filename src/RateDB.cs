@@ -59,7 +59,7 @@ namespace dorreVex.DB
         /// </summary>
         public static Rate GetTestRateBySampleId(string DeviceId,string sampleID)
         {
-            Rate _ctr = null;
+            Rate _rate = null;
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -79,7 +79,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ctr = FillDataRecord(dbRecord);
+                                        _rate = FillDataRecord(dbRecord);
                                     }
                                 }
                             }
@@ -103,7 +103,7 @@ namespace dorreVex.DB
 
                 dbConn.Close();
             }
-            return _ctr;
+            return _rate;
         }
 
         /// <summary>
@@ -113,20 +113,20 @@ namespace dorreVex.DB
         /// </summary>
         private static Rate FillDataRecord(IDataRecord dbRecord)
         {
-            Rate _ctr = new Rate();
+            Rate _rate = new Rate();
             // rate is read as decimal here. FillDataRecordByLabID reads BasedPrice with GetDouble,
             // and each getter throws on a column of the other SQL type, leaving the value at zero.
-            try { _ctr.rate = dbRecord.GetDecimal(dbRecord.GetOrdinal("rate")); }
+            try { _rate.rate = dbRecord.GetDecimal(dbRecord.GetOrdinal("rate")); }
             catch (Exception ex) { }
-            try { _ctr.DeviceID = dbRecord.GetString(dbRecord.GetOrdinal("DeviceID")); }
+            try { _rate.DeviceID = dbRecord.GetString(dbRecord.GetOrdinal("DeviceID")); }
             catch (Exception ex) { }
-            try { _ctr.sampleid = dbRecord.GetString(dbRecord.GetOrdinal("sampleId")); }
+            try { _rate.sampleid = dbRecord.GetString(dbRecord.GetOrdinal("sampleId")); }
             catch (Exception ex) { }
-            try { _ctr.Organization = dbRecord.GetString(dbRecord.GetOrdinal("Organization")); }
+            try { _rate.Organization = dbRecord.GetString(dbRecord.GetOrdinal("Organization")); }
             catch (Exception ex) { }
-            try { _ctr.TestName = dbRecord.GetString(dbRecord.GetOrdinal("TestName")); }
+            try { _rate.TestName = dbRecord.GetString(dbRecord.GetOrdinal("TestName")); }
             catch (Exception ex) { }
-            return _ctr;
+            return _rate;
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace dorreVex.DB
         /// </summary>
         public static RateCollection getAllDevices()
         {
-            RateCollection _ActionList = new RateCollection();
+            RateCollection _RateCollection = new RateCollection();
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -155,7 +155,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ActionList.Add(FillDataRecord(dbRecord));
+                                        _RateCollection.Add(FillDataRecord(dbRecord));
                                     }
                                 }
                             }
@@ -176,7 +176,7 @@ namespace dorreVex.DB
 
                 dbConn.Close();
             }
-            return _ActionList;
+            return _RateCollection;
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace dorreVex.DB
         /// </summary>
         public static RateCollection getAllTestNames()
         {
-            RateCollection _ActionList = new RateCollection();
+            RateCollection _RateCollection = new RateCollection();
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -205,7 +205,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ActionList.Add(FillDataRecord(dbRecord));
+                                        _RateCollection.Add(FillDataRecord(dbRecord));
                                     }
                                 }
                             }
@@ -227,7 +227,7 @@ namespace dorreVex.DB
                 }
                 dbConn.Close();
             }
-            return _ActionList;
+            return _RateCollection;
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace dorreVex.DB
         /// </summary>
         public static LabRateCollection getAllTestRateByLabID(string labid)
         {
-            LabRateCollection _ActionList = new LabRateCollection();
+            LabRateCollection _LabRateCollection = new LabRateCollection();
             using (SqlConnection dbConn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -256,7 +256,7 @@ namespace dorreVex.DB
                                 {
                                     while (dbRecord.Read())
                                     {
-                                        _ActionList.Add(FillDataRecordByLabID(dbRecord));
+                                        _LabRateCollection.Add(FillDataRecordByLabID(dbRecord));
                                     }
                                 }
                             }
@@ -277,7 +277,7 @@ namespace dorreVex.DB
                 }
                 dbConn.Close();
             }
-            return _ActionList;
+            return _LabRateCollection;
         }
         /// <summary>
         /// Maps LABID, TestName, BasedPrice and TestCode. BasedPrice must be a SQL float for
@@ -285,16 +285,16 @@ namespace dorreVex.DB
         /// </summary>
         private static LabRevenueType FillDataRecordByLabID(IDataRecord dbRecord)
         {
-            LabRevenueType _ctr = new LabRevenueType();
-            try { _ctr.LabID = dbRecord.GetString(dbRecord.GetOrdinal("LABID")); }
+            LabRevenueType _lrt = new LabRevenueType();
+            try { _lrt.LabID = dbRecord.GetString(dbRecord.GetOrdinal("LABID")); }
             catch (Exception ex) { }
-            try { _ctr.TestName = dbRecord.GetString(dbRecord.GetOrdinal("TestName")); }
+            try { _lrt.TestName = dbRecord.GetString(dbRecord.GetOrdinal("TestName")); }
             catch (Exception ex) { }
-            try { _ctr.rate = dbRecord.GetDouble(dbRecord.GetOrdinal("BasedPrice")); }
+            try { _lrt.rate = dbRecord.GetDouble(dbRecord.GetOrdinal("BasedPrice")); }
             catch (Exception ex) { }
-            try { _ctr.testid = dbRecord.GetString(dbRecord.GetOrdinal("TestCode")); }
+            try { _lrt.testid = dbRecord.GetString(dbRecord.GetOrdinal("TestCode")); }
             catch (Exception ex) { }
-            return _ctr;
+            return _lrt;
         }
     }
 }

@@ -177,12 +177,12 @@ namespace dorreVex.DB
         /// <summary>
         /// Get all event list as per operator id
         /// </summary>
-        /// <param name="OperationId"></param>
+        /// <param name="OperatorId"></param>
         /// <returns></returns>
-        public static DataSet GetAllEventByOperatorId(string OperationId)
+        public static DataSet GetAllEventByOperatorId(string OperatorId)
         {
             // Filling a DataSet keeps every result set the procedure returns, one table per set.
-            DataSet dt = new DataSet();
+            DataSet ds = new DataSet();
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -190,14 +190,12 @@ namespace dorreVex.DB
                     using (SqlCommand com = new SqlCommand("spGetAllEventByOperatorId", con))
                     {
                         com.CommandType = CommandType.StoredProcedure;
-                        // The procedure parameter is @OperatorId, even though the C# argument is
-                        // named OperationId.
-                        com.Parameters.AddWithValue("@OperatorId", OperationId);
+                        com.Parameters.AddWithValue("@OperatorId", OperatorId);
                         con.Open();
                         // Fill runs on the connection opened above and leaves it open. The using
                         // block closes it.
                         SqlDataAdapter ad = new SqlDataAdapter(com);
-                        ad.Fill(dt);                        
+                        ad.Fill(ds);                        
                     }
                 }
                 catch (Exception ex)
@@ -207,7 +205,7 @@ namespace dorreVex.DB
                 }
                 con.Close();
             }
-            return dt;
+            return ds;
         }
 
         /// <summary>
@@ -316,9 +314,9 @@ namespace dorreVex.DB
         /// <summary>
         /// Get all event list as per operator id
         /// </summary>
-        /// <param name="OperationId"></param>
+        /// <param name="OperatorId"></param>
         /// <returns></returns>
-        public static RelUserEventCollection GetAllEvenstByOperatorId(string OperationId)
+        public static RelUserEventCollection GetAllEvenstByOperatorId(string OperatorId)
         {
             RelUserEventCollection userColl = new RelUserEventCollection();
 
@@ -329,7 +327,7 @@ namespace dorreVex.DB
                     using (SqlCommand com = new SqlCommand("spGetAllEventByOperatorId", con))
                     {
                         com.CommandType = CommandType.StoredProcedure;
-                        com.Parameters.AddWithValue("@OperatorId", OperationId);
+                        com.Parameters.AddWithValue("@OperatorId", OperatorId);
                         con.Open();
                         using (SqlDataReader dbReader = com.ExecuteReader())
                         {
@@ -366,9 +364,9 @@ namespace dorreVex.DB
         /// <summary>
         /// Get all event list as per operator id
         /// </summary>
-        /// <param name="OperationId"></param>
+        /// <param name="OperatorId"></param>
         /// <returns></returns>
-        public static DataTable GetAllEventsByOperatorId_New(string OperationId)
+        public static DataTable GetAllEventsByOperatorId_New(string OperatorId)
         {
             DataTable dt;
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
@@ -378,7 +376,7 @@ namespace dorreVex.DB
                     using (SqlCommand com = new SqlCommand("proc_selectevent", con))
                     {
                         com.CommandType = CommandType.StoredProcedure;
-                        com.Parameters.AddWithValue("@OperatorId", OperationId);
+                        com.Parameters.AddWithValue("@OperatorId", OperatorId);
                         con.Open();
                         SqlDataAdapter ad = new SqlDataAdapter(com);
                          // The table is created inside the try block. The assignment is definite
@@ -439,11 +437,11 @@ namespace dorreVex.DB
         /// <summary>
         /// Get all event list as per operator id
         /// </summary>
-        /// <param name="OperationId"></param>
+        /// <param name="OperatorId"></param>
         /// <returns></returns>
-        public static DataSet GetAllEventsByOperatorId_New1(string OperationId)
+        public static DataSet GetAllEventsByOperatorId_New1(string OperatorId)
         {
-            DataSet dt;
+            DataSet ds;
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -451,11 +449,11 @@ namespace dorreVex.DB
                     using (SqlCommand com = new SqlCommand("proc_selectevent", con))
                     {
                         com.CommandType = CommandType.StoredProcedure;
-                        com.Parameters.AddWithValue("@OperatorId", OperationId);
+                        com.Parameters.AddWithValue("@OperatorId", OperatorId);
                         con.Open();
                         SqlDataAdapter ad = new SqlDataAdapter(com);
-                        dt = new DataSet();
-                        ad.Fill(dt);
+                        ds = new DataSet();
+                        ad.Fill(ds);
                     }
                 }
                 catch (Exception ex)
@@ -465,7 +463,7 @@ namespace dorreVex.DB
                 }
                 con.Close();
             }
-            return dt;
+            return ds;
         }
 
 
@@ -477,7 +475,7 @@ namespace dorreVex.DB
         /// Lists the labs for one operator through spGetAllLabByOperatorId, using the event mapper.
         /// labid and labName are filled only if the procedure returns "LabId" and "labName".
         /// </summary>
-        public static RelUserEventCollection getAllLabByUserId(string OperationId)
+        public static RelUserEventCollection getAllLabByUserId(string OperatorId)
         {
             RelUserEventCollection userColl = new RelUserEventCollection();
 
@@ -488,7 +486,7 @@ namespace dorreVex.DB
                     using (SqlCommand com = new SqlCommand("spGetAllLabByOperatorId", con))
                     {
                         com.CommandType = CommandType.StoredProcedure;
-                        com.Parameters.AddWithValue("@OperatorId", OperationId);
+                        com.Parameters.AddWithValue("@OperatorId", OperatorId);
                         con.Open();
                         using (SqlDataReader dbReader = com.ExecuteReader())
                         {
@@ -527,7 +525,7 @@ namespace dorreVex.DB
         /// </summary>
         public static DataSet GetAllEventsByOperatorId_ByLabId(string operatorId)
         {
-            DataSet dt;
+            DataSet ds;
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -538,8 +536,8 @@ namespace dorreVex.DB
                         com.Parameters.AddWithValue("@OperatorId", operatorId);
                         con.Open();
                         SqlDataAdapter ad = new SqlDataAdapter(com);
-                        dt = new DataSet();
-                        ad.Fill(dt);
+                        ds = new DataSet();
+                        ad.Fill(ds);
                     }
                 }
                 catch (Exception ex)
@@ -549,7 +547,7 @@ namespace dorreVex.DB
                 }
                 con.Close();
             }
-            return dt;
+            return ds;
 
         }
 

@@ -66,44 +66,44 @@ namespace dorreVex.DB
         private static RelUserLab FillDataRecord(IDataRecord dbRecord)
         {
 
-            RelUserLab ReluserEve = new RelUserLab();
+            RelUserLab ReluserLab = new RelUserLab();
             try
             {
                 // LabID is read from the "eventname" column.
-                ReluserEve.LabID = dbRecord.GetString(dbRecord.GetOrdinal("eventname"));
+                ReluserLab.LabID = dbRecord.GetString(dbRecord.GetOrdinal("eventname"));
             }
             catch (Exception ex)
             { 
             }
             try
             {
-                ReluserEve.lab = dbRecord.GetString(dbRecord.GetOrdinal("labName"));
+                ReluserLab.lab = dbRecord.GetString(dbRecord.GetOrdinal("labName"));
             }
             catch (Exception ex)
             { 
             }
             try
             {
-                ReluserEve.operatorID = dbRecord.GetString(dbRecord.GetOrdinal("UserName"));
+                ReluserLab.operatorID = dbRecord.GetString(dbRecord.GetOrdinal("UserName"));
             }
             catch (Exception ex)
             {
             }
             try
             {
-                ReluserEve.pkey = dbRecord.GetString(dbRecord.GetOrdinal("pkey"));
+                ReluserLab.pkey = dbRecord.GetString(dbRecord.GetOrdinal("pkey"));
             }
             catch (Exception ex)
             {
             }
             try
             {
-                ReluserEve.operators = dbRecord.GetString(dbRecord.GetOrdinal("Operator"));
+                ReluserLab.operators = dbRecord.GetString(dbRecord.GetOrdinal("Operator"));
             }
             catch (Exception ex)
             {
             }
-            return ReluserEve;
+            return ReluserLab;
         }
 
         /// <summary>

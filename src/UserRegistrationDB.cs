@@ -488,7 +488,7 @@ namespace dorreVex.DB
         }
 
 
-        public static MobilCode GetAllMobileCodeByMobileNo(string _mobilecode)
+        public static MobilCode GetAllMobileCodeByMobileNo(string _mobileno)
         {
             MobilCode result = null;
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
@@ -499,7 +499,7 @@ namespace dorreVex.DB
                     using (SqlCommand cmd = new SqlCommand("spGetALlGCode", conn))
                     {
                         cmd.CommandType = CommandType.StoredProcedure;
-                        cmd.Parameters.AddWithValue("@MobileNo", _mobilecode);
+                        cmd.Parameters.AddWithValue("@MobileNo", _mobileno);
                         conn.Open();
                         using (SqlDataReader dr = cmd.ExecuteReader())
                         {

@@ -15,7 +15,7 @@ namespace dorreVex.DB
         /// </summary>
         public static VillageCollection GetAllVillageByDistrict(int DistrictId)
         {
-            VillageCollection column = new VillageCollection();
+            VillageCollection _VillageCollection = new VillageCollection();
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -33,7 +33,7 @@ namespace dorreVex.DB
                                 {
                                     while (dr.Read())
                                     {
-                                        column.Add(FillDataRecord(dr));
+                                        _VillageCollection.Add(FillDataRecord(dr));
                                     }
                                 }
                             }
@@ -61,7 +61,7 @@ namespace dorreVex.DB
                 }
             }
 
-            return column;
+            return _VillageCollection;
         }
 
         /// <summary>

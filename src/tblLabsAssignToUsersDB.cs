@@ -35,11 +35,11 @@ namespace dorreVex.DB
                         com.Parameters.AddWithValue("@UserIDPkey", UserIdPkey);
                         com.ExecuteNonQuery();
                     }
-                    foreach (string CreatLabId in LabIDs)
+                    foreach (string LabId in LabIDs)
                     {
                         // Blank or whitespace-only IDs are skipped. A null entry throws a
                         // NullReferenceException at Trim.
-                        if (CreatLabId.Trim().Length > 0)
+                        if (LabId.Trim().Length > 0)
                         {
                             using (SqlCommand com = new SqlCommand("CreateAssignLab", Con))
                             {
@@ -47,7 +47,7 @@ namespace dorreVex.DB
                                 {
                                     com.CommandType = CommandType.StoredProcedure;
                                     com.Transaction = transaction;
-                                    com.Parameters.AddWithValue("@LabIDPKey", CreatLabId);
+                                    com.Parameters.AddWithValue("@LabIDPKey", LabId);
                                     com.Parameters.AddWithValue("@UserIDPkey", UserIdPkey);
                                     if (com.ExecuteNonQuery() >= 0)
                                     {
@@ -81,7 +81,7 @@ namespace dorreVex.DB
         public static bool DeleteLabsByUser(string UserIDPkey)
         {
            
-            bool IsDeteted = false;
+            bool IsDeleted = false;
             using (SqlConnection Con = new SqlConnection(ConfigurationManager.ConnectionStrings["dorrevexlayer"].ConnectionString))
             {
                 try
@@ -95,7 +95,7 @@ namespace dorreVex.DB
                         {
                             if (com.ExecuteNonQuery() >= 0)
                             {
-                                IsDeteted = true;
+                                IsDeleted = true;
                             }
                         }
                         catch (Exception ex)
@@ -112,7 +112,7 @@ namespace dorreVex.DB
                     throw ex;
                 }
             }
-            return IsDeteted;
+            return IsDeleted;
 
         }
 

@@ -41,12 +41,11 @@ namespace dorreVex.DB
                         // NullReferenceException at Trim.
                         if (LabId.Trim().Length > 0)
                         {
-                            using (SqlCommand com = new SqlCommand("CreateAssignLab", Con))
+                            using (SqlCommand com = new SqlCommand("CreateAssignLab", Con, transaction))
                             {
                                 try
                                 {
                                     com.CommandType = CommandType.StoredProcedure;
-                                    com.Transaction = transaction;
                                     com.Parameters.AddWithValue("@LabIDPKey", LabId);
                                     com.Parameters.AddWithValue("@UserIDPkey", UserIdPkey);
                                     if (com.ExecuteNonQuery() >= 0)
